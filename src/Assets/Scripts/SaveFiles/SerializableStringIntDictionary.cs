@@ -1,0 +1,7 @@
+using UnityEngine.Events;
+using System;
+
+[Serializable]
+public class SerializableStringIntDictionary : SerializableDictionary<string, int>
+{
+}

@@ -1,0 +1,9 @@
+using Rewired;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+
+public class UIButtonSwitch : MonoBehaviour
+{
+    
+}

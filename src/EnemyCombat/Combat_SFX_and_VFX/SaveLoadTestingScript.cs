@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class SaveLoadTestingScript : MonoBehaviour
+{
+    public void SaveClicked()
+    {
+    }
+
+    public void LoadClicked()
+    {
+    }
+}
