@@ -60,7 +60,7 @@ public class LevelEditorSaveLoad : MonoBehaviour
         }
         catch
         {
-            if (GameManager.Instance.CurrentNetworkState == NetworkState.Offline)
+            if (GameManager.Instance.CurrentNetworkState == OnlineState.Offline)
             {
                 GameManager.Instance.StartCoroutine(DBManager.UnableToLoadMap());
             }

@@ -108,7 +108,7 @@ public class OnlineMenuUIWindow : UIWindow
     public IEnumerator OpenMyMapsWindow()
     {
         yield return GameManager.Instance.ConnectOnline(false);
-        if (GameManager.Instance.CurrentNetworkState != NetworkState.Online)
+        if (GameManager.Instance.CurrentNetworkState != OnlineState.Online)
         {
             GameManager.CreateErrorWindow(() =>
             {

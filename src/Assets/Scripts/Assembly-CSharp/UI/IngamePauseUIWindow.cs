@@ -194,7 +194,7 @@ public class IngamePauseUIWindow : UIWindow
         else if (GameManager.Instance.IsPlaying)
         {
             GameManager.Instance.EditorPlayer.ClearSelection(null);
-            GameManager.Instance.StartCoroutine(GameManager.OpenObjectiveUI(set: false, updateEvenNull: true));
+            GameManager.Instance.StartCoroutine(GameManager.OpenObjectiveUI(false, true));
             PlayEditSwapUI.OpenWindow();
         }
         else

@@ -500,7 +500,7 @@ public class PlayerInput : MonoBehaviour
         #region Mouse input
 
         // If we are not using a controller, or no level builder menu is open, we allow the dragging behaviour
-        if (!UsingController || LevelBuilderUIWindow.ActiveUIWindow == null || LevelBuilderUIWindow.CurrentMenuState == LevelBuilderUIWindow.LevelBuilderUIOptions.NONE)        
+        if (!UsingController || LevelBuilderUIWindow.ActiveUIWindow == null || LevelBuilderUIWindow.CurrentMenuState == BuilderMenuState.None)        
         {
             // Check for clickAndDrag down
             // if it is down then invoke the drag and drop event
@@ -537,7 +537,7 @@ public class PlayerInput : MonoBehaviour
         #region Buttons
 
         // Controller only button behaviours
-        if (UsingController && LevelBuilderUIWindow.CurrentMenuState == LevelBuilderUIWindow.LevelBuilderUIOptions.NONE)
+        if (UsingController && LevelBuilderUIWindow.CurrentMenuState == BuilderMenuState.None)
         {
             if (GameManager.Instance.RewiredPlayer.GetButtonDown("MenuActivationBottom"))
             {
