@@ -313,7 +313,7 @@ namespace UnityEngine
 
 		static object CopyValue(object value, Dictionary<Object, Object> map)
 		{
-			if (value == null || value is string || value.GetType().IsValueType)
+			if (value == null || value is string || value.GetType().IsValueType && !HoldsReferences(value.GetType()))
 			{
 				return value;
 			}
@@ -346,6 +346,12 @@ namespace UnityEngine
 			}
 			CopyFields(value, result, map);
 			return result;
+		}
+
+		/// <summary>A struct with object references in it (Navigation): copied field by field, so that they are remapped.</summary>
+		static bool HoldsReferences(Type type)
+		{
+			return !type.IsPrimitive && !type.IsEnum && SerializedFields(type).Any(f => !f.FieldType.IsValueType || HoldsReferences(f.FieldType));
 		}
 
 		/// <summary>The fields Unity serializes: public or [SerializeField], not static, readonly or [NonSerialized], of a serializable type.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for Unity's small static services: Time, Debug, Application, PlayerPrefs, Screen, Cursor, QualitySettings,
-// and the attributes and interfaces the game's classes carry.
+// the attributes and interfaces the game's classes carry, and SceneManager (the game imports its namespace, calls nothing).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -237,5 +237,12 @@ namespace UnityEngine
 		{
 			m_Type = requiredComponent;
 		}
+	}
+}
+
+namespace UnityEngine.SceneManagement
+{
+	public static class SceneManager
+	{
 	}
 }

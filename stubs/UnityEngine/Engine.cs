@@ -57,6 +57,7 @@ namespace UnityEngine
 		{
 			FrameCount++;
 			Time.Advance(FrameTime);
+			Networking.UnityWebRequest.FinishPending();
 			ConsoleInput.BeginFrame();
 			foreach (MonoBehaviour behaviour in _behaviours.ToArray())
 			{

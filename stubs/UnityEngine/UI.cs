@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI (UnityEngine.UI): components hold their state and raise their events; nothing is drawn.
+// Stand-in for Unity's UI (UnityEngine.UI, and Canvas and CanvasGroup of UnityEngine): components hold their state and raise their events; nothing is drawn.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -13,11 +13,81 @@ namespace UnityEngine.UI
 		public string text;
 		public Font font;
 	}
+
+	public class Image : Graphic
+	{
+		public Sprite sprite;
+		public float fillAmount = 1;
+	}
+
+	public class GraphicRaycaster : UIBehaviour
+	{
+	}
+
+	public class HorizontalLayoutGroup : UIBehaviour
+	{
+	}
+
+	/// <summary>Keeps its content and sensitivity; scrolling is not simulated, so there is no movement to stop or drag to end.</summary>
+	public class ScrollRect : UIBehaviour
+	{
+		[SerializeField]
+		RectTransform m_Content;
+		[SerializeField]
+		float m_ScrollSensitivity = 1;
+
+		public RectTransform content
+		{
+			get { return m_Content; }
+			set { m_Content = value; }
+		}
+
+		public float scrollSensitivity
+		{
+			get { return m_ScrollSensitivity; }
+			set { m_ScrollSensitivity = value; }
+		}
+
+		public void StopMovement()
+		{
+		}
+
+		public void OnEndDrag(PointerEventData eventData)
+		{
+		}
+	}
 }
 
 namespace UnityEngine.EventSystems
 {
 	public class UIBehaviour : MonoBehaviour
 	{
+	}
+}
+
+namespace UnityEngine
+{
+	public class Canvas : Behaviour
+	{
+		public bool overrideSorting;
+		public int sortingOrder;
+
+		/// <summary>Nothing is laid out here, so there is nothing to bring up to date.</summary>
+		public static void ForceUpdateCanvases()
+		{
+		}
+	}
+
+	/// <summary>A group whose "interactable" off makes the selectables below it not interactable.</summary>
+	public class CanvasGroup : Behaviour
+	{
+		[SerializeField]
+		bool m_Interactable = true;
+
+		public bool interactable
+		{
+			get { return m_Interactable; }
+			set { m_Interactable = value; }
+		}
 	}
 }
