@@ -194,7 +194,7 @@ namespace UnityEngine
 			{
 				return;
 			}
-			foreach (Transform t in Hierarchy(go.transform).Where(t => t.gameObject.activeSelf).ToList())
+			foreach (Transform t in ActiveParts(go.transform, go.transform).ToList())
 			{
 				foreach (Component component in t.gameObject.Components.ToArray())
 				{
@@ -234,6 +234,23 @@ namespace UnityEngine
 					{
 						Awaken(component);
 					}
+				}
+			}
+		}
+
+		/// <summary>The object and those of its descendants that are active themselves, under active parents.</summary>
+		static IEnumerable<Transform> ActiveParts(Transform t, Transform origin)
+		{
+			if (t != origin && !t.gameObject.activeSelf)
+			{
+				yield break;
+			}
+			yield return t;
+			foreach (Transform child in t.Children.ToArray())
+			{
+				foreach (Transform part in ActiveParts(child, origin))
+				{
+					yield return part;
 				}
 			}
 		}
