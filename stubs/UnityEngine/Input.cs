@@ -31,7 +31,8 @@ namespace UnityEngine
 		internal static bool MouseDown;
 		internal static bool MouseUp;
 
-		public static Vector3 mousePosition { get; internal set; }
+		/// <summary>In screen pixels; it starts at the centre of the screen.</summary>
+		public static Vector3 mousePosition { get; internal set; } = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
 
 		public static int touchCount
 		{
