@@ -7,6 +7,9 @@
 //      "children": [ ...the same form... ]}
 //   "type" is a component class's name; a first "Transform"/"RectTransform" entry sets the transform (else a Transform).
 //   The other keys are the component's serialized fields (public, or [SerializeField]), as JsonUtility writes them.
+//   They are the stand-in's field names, Unity's for the UI controls: Button m_OnClick, Selectable m_Interactable,
+//   m_Navigation {"m_Mode": 4, "m_SelectOnDown": {"ref": ...}}, m_TargetGraphic; Toggle m_IsOn; Slider m_Value;
+//   Dropdown m_Options [{"m_Text": ...}], m_Value; InputField m_Text; Text/TMP text; Graphic color; Image sprite.
 //   A reference to an object of the same tree is {"ref": "Child/Path"} ("" is the root; the field's type picks the
 //   component); a reference to another asset is {"asset": "Resources/path"}. A UnityEvent (a button's onClick) is a
 //   list of persistent listeners: [{"target": "Child/Path", "type": "Component or GameObject", "method": "Name", "arg": value}].

@@ -158,7 +158,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>The active object with this path from a root, else the first (in tree order) whose path ends with "/path".</summary>
-		internal static GameObject Resolve(string path)
+		static GameObject Resolve(string path)
 		{
 			path = path.Trim().Trim('"');
 			List<KeyValuePair<string, GameObject>> all = new List<KeyValuePair<string, GameObject>>();
@@ -336,7 +336,6 @@ namespace UnityEngine
 			}
 			GameObject clicked = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
 			GameObject pressed = ExecuteEvents.ExecuteHierarchy(target, eventData, ExecuteEvents.pointerDownHandler) ?? clicked;
-			eventData.pointerPress = pressed;
 			ExecuteEvents.Execute(pressed, eventData, ExecuteEvents.pointerUpHandler);
 			if (clicked != null && ExecuteEvents.GetEventHandler<IPointerClickHandler>(target) == clicked)
 			{
@@ -434,18 +433,18 @@ namespace UnityEngine
 			{
 				if (i >= count)
 				{
-					Input.Touches[i] = new Touch { fingerId = i, position = Input.Touches[i].position, phase = TouchPhase.Ended };
+					Input.Touches[i] = new Touch { position = Input.Touches[i].position, phase = TouchPhase.Ended };
 					continue;
 				}
 				Vector2 position = new Vector2(Number(args[2 * i]), Number(args[2 * i + 1]));
 				if (i < Input.Touches.Count)
 				{
 					Vector2 delta = position - Input.Touches[i].position;
-					Input.Touches[i] = new Touch { fingerId = i, position = position, deltaPosition = delta, phase = delta == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved };
+					Input.Touches[i] = new Touch { position = position, deltaPosition = delta, phase = delta == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved };
 				}
 				else
 				{
-					Input.Touches.Add(new Touch { fingerId = i, position = position, phase = TouchPhase.Began });
+					Input.Touches.Add(new Touch { position = position, phase = TouchPhase.Began });
 				}
 			}
 			Input.mousePosition = Input.Touches[0].position;
@@ -456,7 +455,7 @@ namespace UnityEngine
 		{
 			for (int i = 0; i < Input.Touches.Count; i++)
 			{
-				Input.Touches[i] = new Touch { fingerId = i, position = Input.Touches[i].position, phase = TouchPhase.Ended };
+				Input.Touches[i] = new Touch { position = Input.Touches[i].position, phase = TouchPhase.Ended };
 			}
 			Engine.Frame();
 		}

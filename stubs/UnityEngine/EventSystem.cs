@@ -100,7 +100,6 @@ namespace UnityEngine.EventSystems
 	{
 		public Vector2 position;
 		public GameObject pointerEnter;
-		public GameObject pointerPress;
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
 		{

@@ -18,7 +18,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
@@ -74,7 +73,7 @@ namespace UnityEngine
 			Touches.RemoveAll(t => t.phase == TouchPhase.Ended);
 			for (int i = 0; i < Touches.Count; i++)
 			{
-				Touches[i] = new Touch { fingerId = Touches[i].fingerId, position = Touches[i].position, phase = TouchPhase.Stationary };
+				Touches[i] = new Touch { position = Touches[i].position, phase = TouchPhase.Stationary };
 			}
 		}
 	}

@@ -288,7 +288,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; internal set; }
 		public float distance { get; internal set; }
-		public Vector3 point { get; internal set; }
 
 		public Transform transform
 		{
@@ -308,7 +307,7 @@ namespace UnityEngine
 				if ((layerMask & 1 << collider.gameObject.layer) != 0 && Enters(ray, collider.bounds, out distance)
 					&& distance <= maxDistance && (hitInfo.collider == null || distance < hitInfo.distance))
 				{
-					hitInfo = new RaycastHit { collider = collider, distance = distance, point = ray.origin + ray.direction * distance };
+					hitInfo = new RaycastHit { collider = collider, distance = distance };
 				}
 			}
 			return hitInfo.collider != null;
