@@ -1,5 +1,6 @@
 // Stand-in for the Unity player loop: the scene's objects, the life-cycle messages, coroutines, destruction and the frame loop.
-// Time is simulated: each frame advances it by a fixed step, so runs are repeatable. Commands come from the console (ConsoleInput.cs).
+// Time is simulated: each frame advances it by a fixed step, so runs are repeatable; web requests in flight are let finish
+// at the start of the next frame (Networking.cs). Commands come from the console (ConsoleInput.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
