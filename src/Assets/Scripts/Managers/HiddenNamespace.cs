@@ -1,0 +1,4 @@
+// Imported by GameManager; nothing of the game lives in it.
+namespace HiddenNamespace
+{
+}

@@ -1,0 +1,4 @@
+// Imported by LevelEditorSaveLoad; nothing of the game lives in it.
+namespace Manager_Classes
+{
+}

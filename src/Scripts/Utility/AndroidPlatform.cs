@@ -1,0 +1,6 @@
+/// <summary>The Android store the game was installed from (see GameManager's package names).</summary>
+public enum AndroidPlatform {
+    Google,
+    Amazon,
+    Huawei
+}

@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The level editor's hand works through SelectedObject: placing and moving an object are recorded on LevelEditorPlayer's
+// undo stack, and undo and redo put the object back.
+public class SelectedObjectTests : System.IDisposable
+{
+	GameObject _camera;
+	LevelEditorPlayer _editor;
+
+	public SelectedObjectTests()
+	{
+		LevelEditorPlayer.UndoStack.Clear();
+		LevelEditorPlayer.RedoStack.Clear();
+		LevelEditorPlayer.CurrentSelectedObjects.Clear();
+		LevelEditorPlayer.CurrentObjects.Clear();
+		SelectedObject.CurrentObjectCount = 0;
+		GameManager.CurrentMode = CurrentState.CreateMode;
+
+		_camera = new GameObject("MainCamera");
+		_camera.tag = "MainCamera";
+		_camera.AddComponent<Camera>();
+		// Inactive: the editor's hand subscribes to the GameManager's input when it starts, and these tests boot no GameManager.
+		GameObject editor = new GameObject("Editor");
+		editor.SetActive(false);
+		_editor = editor.AddComponent<LevelEditorPlayer>();
+	}
+
+	public void Dispose()
+	{
+		Object.DestroyImmediate(_camera);
+		Object.DestroyImmediate(_editor.gameObject);
+	}
+
+	static SelectedObject PlaceableObject(Vector2 position)
+	{
+		GameObject obj = new GameObject("Hut");
+		obj.transform.position = position;
+		obj.AddComponent<UniqueIdentificationComponent>();
+		SelectedObject selected = obj.AddComponent<SelectedObject>();
+		selected.SelectionOutline = new GameObject("Outline");
+		selected.SelectionOutline.transform.SetParent(obj.transform);
+		return selected;
+	}
+
+	[Fact]
+	public void AMoveIsRecordedWithItsOldPositionAndUndoneAndRedone()
+	{
+		SelectedObject hut = PlaceableObject(new Vector2(1, 1));
+
+		hut.Select();
+		hut.OnRelease();
+		Assert.Empty(LevelEditorPlayer.UndoStack);
+
+		hut.Select();
+		Assert.True(hut.SelectionOutline.activeSelf);
+		hut.transform.position = new Vector3(4, 2, 0);
+		hut.OnRelease();
+
+		LevelEditorPlayer.ActionWithObject move = Assert.Single(Assert.Single(LevelEditorPlayer.UndoStack));
+		Assert.Equal(UndoType.Transform, move.UndoAction);
+		Assert.Same(hut, move.RecordedObject);
+		Assert.Equal(new Vector2(1, 1), move.RecordedPos);
+
+		_editor.UndoAction();
+		Assert.Equal(new Vector2(1, 1), (Vector2)hut.transform.position);
+		_editor.RedoAction();
+		Assert.Equal(new Vector2(4, 2), (Vector2)hut.transform.position);
+
+		hut.DeSelect();
+		Assert.False(hut.SelectionOutline.activeSelf);
+		Object.DestroyImmediate(hut.gameObject);
+	}
+
+	[Fact]
+	public void AnObjectSpawnedByAClickIsNamedSelectedPutDownByTheNextReleaseAndItsPlacingIsUndone()
+	{
+		SelectedObject.CurrentObjectCount = 7;
+		SelectedObject hut = PlaceableObject(Vector2.zero);
+
+		hut.Spawn(false);
+		Assert.Equal("8", hut.name);
+		Assert.Equal(new List<SelectedObject> { hut }, LevelEditorPlayer.CurrentSelectedObjects);
+		Assert.True(hut.ClickAndDragComponent.FirstClick);
+
+		hut.transform.position = new Vector3(3, 3, 0);
+		hut.OnRelease();
+		Assert.False(hut.ClickAndDragComponent.IsMoving());
+		Assert.Equal(UndoType.Spawn, Assert.Single(Assert.Single(LevelEditorPlayer.UndoStack)).UndoAction);
+
+		_editor.UndoAction();
+		Assert.False(hut.gameObject.activeSelf);
+		Assert.True(hut.GetComponent<UniqueIdentificationComponent>().IsDeleted);
+
+		Object.DestroyImmediate(hut.gameObject);
+	}
+}
