@@ -124,20 +124,21 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			List<T> found = new List<T>();
-			Collect(this, includeInactive, found);
+			Collect(this, true, includeInactive, found);
 			return found.ToArray();
 		}
 
-		static void Collect<T>(GameObject go, bool includeInactive, List<T> found)
+		/// <summary>The object's own components count even when it is inactive (the game's DrawingCanvas.GetCorrectMesh relies on it); its children's only when active.</summary>
+		static void Collect<T>(GameObject go, bool self, bool includeInactive, List<T> found)
 		{
-			if (!includeInactive && !go.activeInHierarchy)
+			if (!self && !includeInactive && !go.activeInHierarchy)
 			{
 				return;
 			}
 			found.AddRange(go.Components.OfType<T>().Where(c => (c as Object)));
 			foreach (Transform child in go.transform.Children.ToArray())
 			{
-				Collect(child.gameObject, includeInactive, found);
+				Collect(child.gameObject, false, includeInactive, found);
 			}
 		}
 

@@ -250,6 +250,7 @@ public class GameManager : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 
 		ToggleMainMenu();
+		if (FIRST_TIME_OPEN) StartCoroutine(LevelEditorSaveLoad.FirstTimeOpen());
 		LoadingAllAssets = false;
 	}
 

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+
+/// <summary>Starts the game as the README does, on a data folder of its own, types console commands into it and returns what it printed.</summary>
+public sealed class GameRun : IDisposable
+{
+	public readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
+
+	/// <summary>One start of the game: the commands, then the end of input, which quits.</summary>
+	public string Play(params string[] commands)
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Game.dll") + "\"")
+		{
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			RedirectStandardError = true,
+			UseShellExecute = false
+		};
+		start.Environment["GAME_DATA_PATH"] = DataPath;
+		start.Environment.Remove("http_proxy");
+		foreach (KeyValuePair<string, string> setting in Settings)
+		{
+			start.Environment[setting.Key] = setting.Value;
+		}
+		using (Process game = Process.Start(start))
+		{
+			var output = game.StandardOutput.ReadToEndAsync();
+			var errors = game.StandardError.ReadToEndAsync();
+			try
+			{
+				game.StandardInput.Write(string.Join("\n", commands) + "\n");
+				game.StandardInput.Close();
+			}
+			catch (IOException)
+			{
+				// The game quit before it read everything.
+			}
+			if (!game.WaitForExit(180000))
+			{
+				game.Kill(true);
+				throw new TimeoutException("The game did not end: " + output.Result);
+			}
+			return output.Result + errors.Result;
+		}
+	}
+
+	public string DataFile(string path)
+	{
+		return Path.Combine(DataPath, path);
+	}
+
+	public void Dispose()
+	{
+		if (Directory.Exists(DataPath))
+		{
+			Directory.Delete(DataPath, true);
+		}
+	}
+}
