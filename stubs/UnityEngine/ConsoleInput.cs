@@ -63,6 +63,35 @@ namespace UnityEngine
 			Engine.Frame();
 		}
 
+		/// <summary>An action goes down and stays held until released; "ClickAndDrag" is mouse button 0 too, and clears the UI selection as mouseclick does.</summary>
+		static void Hold(string action)
+		{
+			if (action == "ClickAndDrag")
+			{
+				if (EventSystem.current != null)
+				{
+					EventSystem.current.SetSelectedGameObject(null);
+				}
+				Input.MouseHeld = true;
+				Input.MouseDown = true;
+			}
+			_held.Add(action);
+			_down.Add(action);
+			Engine.Frame();
+		}
+
+		static void Release(string action)
+		{
+			if (action == "ClickAndDrag")
+			{
+				Input.MouseHeld = false;
+				Input.MouseUp = true;
+			}
+			_held.Remove(action);
+			_up.Add(action);
+			Engine.Frame();
+		}
+
 		public static void Execute(string line)
 		{
 			int space = line.IndexOf(' ');
@@ -90,6 +119,12 @@ namespace UnityEngine
 						break;
 					case "press":
 						Press(args[0]);
+						break;
+					case "hold":
+						Hold(args[0]);
+						break;
+					case "release":
+						Release(args[0]);
 						break;
 					case "mouse":
 						if (MoveMouse(Number(args[0]), Number(args[1])))

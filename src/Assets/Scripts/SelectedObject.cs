@@ -39,12 +39,15 @@ public class SelectedObject : MonoBehaviour
     private float _scaleDirection;
 
     private const float SCALE_SPEED = 0.5f;
+    private const float SCALE_STEP = 0.1f;
     private const float MIN_SCALE = 0.5f;
     private const float MAX_SCALE = 2f;
 
     private void Awake()
     {
         ClickAndDragComponent = GetComponent<ClickAndDrag>();
+        // The palette's name of the object (the top bar's term), before it is named with its number
+        GetComponent<UniqueIdentificationComponent>().ObjectName = name.Replace("(Clone)", "");
     }
 
     private void Update()
@@ -54,8 +57,13 @@ public class SelectedObject : MonoBehaviour
             return;
         }
 
+        Resize(_scaleDirection * SCALE_SPEED * Time.deltaTime);
+    }
+
+    private void Resize(float change)
+    {
         Vector3 scale = transform.localScale;
-        float size = Mathf.Clamp(Mathf.Abs(scale.y) + _scaleDirection * SCALE_SPEED * Time.deltaTime, MIN_SCALE, MAX_SCALE);
+        float size = Mathf.Clamp(Mathf.Abs(scale.y) + change, MIN_SCALE, MAX_SCALE);
         transform.localScale = new Vector3(scale.x < 0 ? -size : size, size, scale.z);
     }
 
@@ -139,7 +147,7 @@ public class SelectedObject : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts the object at a position and scale (the undo and redo of a move)
+    /// Puts the object at a position and scale (the undo and redo of a move or a resize)
     /// </summary>
     public void SetCorrect(Vector2 position, Vector3 scale)
     {
@@ -164,10 +172,12 @@ public class SelectedObject : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts growing the object, until ScaleUpDone
+    /// Grows the object by a step (a click of the builder's scale button) and goes on growing until ScaleUpDone; undo puts its size back
     /// </summary>
     public void ScaleUp()
     {
+        RecordUndoAction(UndoType.Transform);
+        Resize(SCALE_STEP);
         _scaleDirection = 1;
     }
 
@@ -177,10 +187,12 @@ public class SelectedObject : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts shrinking the object, until ScaleDownDone
+    /// Shrinks the object by a step and goes on shrinking until ScaleDownDone; undo puts its size back
     /// </summary>
     public void ScaleDown()
     {
+        RecordUndoAction(UndoType.Transform);
+        Resize(-SCALE_STEP);
         _scaleDirection = -1;
     }
 

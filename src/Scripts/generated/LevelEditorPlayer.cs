@@ -643,6 +643,7 @@ public class LevelEditorPlayer : MonoBehaviour
         {
             RecordedObject = selectedObject,
             RecordedPos = selectedObject.CurrentPos,
+            RecordedScale = selectedObject.transform.localScale,
             UndoAction = undoType
         });
     }
@@ -1181,6 +1182,7 @@ public class LevelEditorPlayer : MonoBehaviour
     {
         public SelectedObject RecordedObject;
         public Vector2 RecordedPos;
+        public Vector3 RecordedScale;
         public UndoType UndoAction;
 
         public ActionWithObject RevertActionOnObject()
@@ -1193,12 +1195,13 @@ public class LevelEditorPlayer : MonoBehaviour
             ActionWithObject revertedAction = new ActionWithObject
             {
                 RecordedObject = RecordedObject,
-                RecordedPos = RecordedObject.transform.position
+                RecordedPos = RecordedObject.transform.position,
+                RecordedScale = RecordedObject.transform.localScale
             };
             switch (UndoAction)
             {
                 case UndoType.Transform:
-                    RecordedObject.SetCorrect(RecordedPos, RecordedObject.transform.localScale);
+                    RecordedObject.SetCorrect(RecordedPos, RecordedScale);
                     revertedAction.UndoAction = UndoType.Transform;
                     break;
                 case UndoType.Delete:
