@@ -209,7 +209,7 @@ public class LoadUIWindow : UIWindow
         foreach (string fileLocation in _saveFileLocations)
         {
             string fileName = fileLocation.Replace(_fileLocation, "");
-            fileName = fileName.Replace("\\", "");
+            fileName = fileName.Substring(1);
 
             if (fileName.Contains(".meta") || fileName.Contains(".dat"))
             {

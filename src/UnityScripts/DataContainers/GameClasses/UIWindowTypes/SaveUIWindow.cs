@@ -205,7 +205,7 @@ public class SaveUIWindow : UIWindow
         foreach (string file in StaticFunctions.GetAllFilesAtLocation(_fileLocation))
         {
             string fileName = file.Replace(_fileLocation, "");
-            fileName = fileName.Replace("\\", "");
+            fileName = fileName.Substring(1);
 
             if (fileName.Contains(".meta") || fileName.Contains("AutoSave"))
             {
@@ -347,7 +347,7 @@ public class SaveUIWindow : UIWindow
             foreach (string file in StaticFunctions.GetAllFilesAtLocation(_fileLocation))
             {
                 string fileName = file.Replace(_fileLocation, "");
-                fileName = fileName.Replace("/", "");
+                fileName = fileName.Substring(1);
 
                 if (fileName.Contains(".meta") || fileName.Contains(".dat"))
                 {
