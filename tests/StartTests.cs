@@ -37,4 +37,56 @@ public class StartTests
 			Assert.DoesNotContain("MainMenuWindow", output);
 		}
 	}
+
+	[Theory]
+	[InlineData("StartGameButton", "StorySelectionWindow(Clone): StorySelectionUIWindow")]
+	[InlineData("EditorButton", "LevelEditorMenuWindow(Clone): LevelEditorMenuWindow")]
+	[InlineData("OptionsButton", "GeneralOptionsWindow(Clone): GeneralOptionsUIWindow")]
+	public void MainMenuButtonsOpenTheirWindows(string button, string window)
+	{
+		using (GameRun game = new GameRun())
+		{
+			string output = game.Play("wait 6", "click Continue_Btn", "click " + button, "wait 1", "tree Canvas/SafeArea");
+
+			Assert.Contains(window, output);
+			Assert.DoesNotContain("MainMenuWindow", output.Substring(output.LastIndexOf("SafeArea")));
+		}
+	}
+
+	[Fact]
+	public void CreditsGoBackToTheMainMenuAndDiscordOpensItsPage()
+	{
+		using (GameRun game = new GameRun())
+		{
+			string output = game.Play("wait 6", "click Continue_Btn", "click DiscordButton", "click CreditsButton", "wait 1", "tree Canvas/SafeArea", "click BackButton", "wait 1", "tree Canvas/SafeArea");
+
+			Assert.Contains("OpenURL: https://discord.gg/INVITE_CODE", output);
+			Assert.Contains("CreditsWindow(Clone)", output);
+			Assert.Contains("MainMenuWindow(Clone)", output.Substring(output.LastIndexOf("SafeArea")));
+		}
+	}
+
+	[Fact]
+	public void OnlineMapsWithoutAServerSayItCannotConnect()
+	{
+		using (GameRun game = new GameRun())
+		{
+			string output = game.Play("wait 6", "click Continue_Btn", "click OnlineMaps", "tree Canvas/SafeArea/MainMenuWindow(Clone)/CenterPanel", "wait 3", "tree Canvas/SafeArea");
+
+			Assert.Contains("ArrowL", output);
+			Assert.Contains("The server could not be reached.", output.Substring(output.LastIndexOf("SafeArea")));
+		}
+	}
+
+	[Fact]
+	public void QuitEndsTheGame()
+	{
+		using (GameRun game = new GameRun())
+		{
+			string output = game.Play("wait 6", "click Continue_Btn", "click QuitButton", "tree Canvas");
+
+			Assert.Contains("Analytics event: EndSession", output);
+			Assert.DoesNotContain("MainMenuWindow", output);
+		}
+	}
 }
