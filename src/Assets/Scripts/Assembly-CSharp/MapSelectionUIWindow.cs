@@ -163,6 +163,7 @@ public class MapSelectionUIWindow : UIWindow
             else
             {
                 infoCollection.Button.interactable = false;
+                infoCollection.Lock.SetActive(true);
                 infoCollection.Button.transform.Find("Lock/Number").GetComponent<TextMeshProUGUI>().text = (levelTypeData.RequiredFinds - progress).ToString();
                 for (int j = 0; j < infoCollection.Diorama.transform.childCount; j++)
                 {
@@ -370,7 +371,7 @@ public class MapSelectionUIWindow : UIWindow
             OptionsSaveLoad.Options.LastPlayedInLevelData[LinkedLevelData.name] = MapToPlayIndex;
             OptionsSaveLoad.SaveOptions();
 
-            GameManager.Instance.StartCoroutine(LevelEditorSaveLoad.LoadPremadeGame(filestring, LinkedLevelData, _mapSelectionList[MapToPlayIndex].FileName));
+            GameManager.Instance.StartCoroutine(LevelEditorSaveLoad.LoadPremadeGame(filestring, LinkedLevelData, _mapSelectionList[MapToPlayIndex].FileName, true));
             GameManager.Instance.IsInPlayMode = true;
             GameManager.IsInMenu = false;
             CameraMovement.Instance.SetCameraPosition(new Vector3(
