@@ -816,7 +816,7 @@ public class LevelEditorSaveLoad : MonoBehaviour
                         }
 
                         spawnedObj.name = objData.ObjectName;
-                        spawnedObj.transform.localScale = new Vector3(objData.Scale, 1f, 1f);
+                        spawnedObj.transform.localScale = new Vector3(objData.Scale, Mathf.Abs(objData.Scale), 1f);
                         UniqueIdentificationComponent.AllUniqueObjects.Add(spawnedObj);
 
                         var movingComponent = spawnedObj.GetComponent<CharacterMovebehaviour>();
