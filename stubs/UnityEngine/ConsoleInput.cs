@@ -55,15 +55,11 @@ namespace UnityEngine
 		/// <summary>An action pressed for a frame: down (and held), then up on the next frame.</summary>
 		static void Press(string action)
 		{
-			_held.Add(action);
-			_down.Add(action);
-			Engine.Frame();
-			_held.Remove(action);
-			_up.Add(action);
-			Engine.Frame();
+			Hold(action);
+			Release(action);
 		}
 
-		/// <summary>An action goes down and stays held until released; "ClickAndDrag" is mouse button 0 too, and clears the UI selection as mouseclick does.</summary>
+		/// <summary>An action goes down and stays held until released; "ClickAndDrag" is mouse button 0 too, and clears the UI selection, as a click in the world does.</summary>
 		static void Hold(string action)
 		{
 			if (action == "ClickAndDrag")
@@ -440,20 +436,7 @@ namespace UnityEngine
 			{
 				return;
 			}
-			if (EventSystem.current != null)
-			{
-				EventSystem.current.SetSelectedGameObject(null);
-			}
-			_held.Add("ClickAndDrag");
-			_down.Add("ClickAndDrag");
-			Input.MouseHeld = true;
-			Input.MouseDown = true;
-			Engine.Frame();
-			_held.Remove("ClickAndDrag");
-			_up.Add("ClickAndDrag");
-			Input.MouseHeld = false;
-			Input.MouseUp = true;
-			Engine.Frame();
+			Press("ClickAndDrag");
 		}
 
 		/// <summary>Fingers at screen points: new ones begin, the others move (or stand still); fingers not given are lifted.</summary>
