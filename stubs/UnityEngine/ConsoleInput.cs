@@ -59,10 +59,10 @@ namespace UnityEngine
 			Release(action);
 		}
 
-		/// <summary>An action goes down and stays held until released; "ClickAndDrag" is mouse button 0 too, and clears the UI selection, as a click in the world does.</summary>
+		/// <summary>An action goes down and stays held until released; "ClickAndDrag" with the mouse (not the gamepad) is mouse button 0 too, and clears the UI selection, as a click in the world does.</summary>
 		static void Hold(string action)
 		{
-			if (action == "ClickAndDrag")
+			if (action == "ClickAndDrag" && !UsingJoystick)
 			{
 				if (EventSystem.current != null)
 				{
@@ -78,7 +78,7 @@ namespace UnityEngine
 
 		static void Release(string action)
 		{
-			if (action == "ClickAndDrag")
+			if (action == "ClickAndDrag" && Input.MouseHeld)
 			{
 				Input.MouseHeld = false;
 				Input.MouseUp = true;

@@ -1,5 +1,5 @@
 // Stand-in for Unity's event system (UnityEngine.EventSystems): the selection, the pointer's target (set by the console's
-// click) and the handler interfaces that ExecuteEvents calls, as Unity's input module does.
+// click), the handler interfaces that ExecuteEvents calls, as Unity's input module does, and the EventTrigger a view sets up.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -209,5 +209,50 @@ namespace UnityEngine.EventSystems
 			Execute(handler, eventData, callbackFunction);
 			return handler;
 		}
+	}
+	public enum EventTriggerType
+	{
+		PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6, Scroll = 7,
+		UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14,
+		Submit = 15, Cancel = 16
+	}
+
+	/// <summary>Calls the listeners a view sets up for the events the stand-in's input sends (pointer, select, submit).</summary>
+	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler,
+		ISelectHandler, IDeselectHandler, ISubmitHandler
+	{
+		[Serializable]
+		public class TriggerEvent : Events.UnityEvent<BaseEventData>
+		{
+		}
+
+		[Serializable]
+		public class Entry
+		{
+			public EventTriggerType eventID = EventTriggerType.PointerClick;
+			public TriggerEvent callback = new TriggerEvent();
+		}
+
+		[SerializeField]
+		List<Entry> m_Delegates = new List<Entry>();
+
+		public List<Entry> triggers { get { return m_Delegates; } set { m_Delegates = value; } }
+
+		void Send(EventTriggerType id, BaseEventData eventData)
+		{
+			foreach (Entry entry in m_Delegates.Where(entry => entry.eventID == id && entry.callback != null).ToArray())
+			{
+				entry.callback.Invoke(eventData);
+			}
+		}
+
+		public virtual void OnPointerEnter(PointerEventData eventData) { Send(EventTriggerType.PointerEnter, eventData); }
+		public virtual void OnPointerExit(PointerEventData eventData) { Send(EventTriggerType.PointerExit, eventData); }
+		public virtual void OnPointerDown(PointerEventData eventData) { Send(EventTriggerType.PointerDown, eventData); }
+		public virtual void OnPointerUp(PointerEventData eventData) { Send(EventTriggerType.PointerUp, eventData); }
+		public virtual void OnPointerClick(PointerEventData eventData) { Send(EventTriggerType.PointerClick, eventData); }
+		public virtual void OnSelect(BaseEventData eventData) { Send(EventTriggerType.Select, eventData); }
+		public virtual void OnDeselect(BaseEventData eventData) { Send(EventTriggerType.Deselect, eventData); }
+		public virtual void OnSubmit(BaseEventData eventData) { Send(EventTriggerType.Submit, eventData); }
 	}
 }

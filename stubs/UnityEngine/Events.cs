@@ -61,14 +61,15 @@ namespace UnityEngine.Events
 				return;
 			}
 			int count = Argument != null ? 1 : eventArgs.Length;
-			MethodInfo method = Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-				.FirstOrDefault(m => m.Name == Method && m.GetParameters().Length == count);
+			MethodInfo[] methods = Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			MethodInfo method = methods.FirstOrDefault(m => m.Name == Method && m.GetParameters().Length == count)
+				?? methods.FirstOrDefault(m => m.Name == Method && m.GetParameters().Length == 0);
 			if (method == null)
 			{
 				Debug.LogError("Persistent listener " + Method + " not found on " + Target);
 				return;
 			}
-			object[] args = Argument != null ? new[] { Argument.ToObject(method.GetParameters()[0].ParameterType) } : eventArgs;
+			object[] args = method.GetParameters().Length == 0 ? new object[0] : Argument != null ? new[] { Argument.ToObject(method.GetParameters()[0].ParameterType) } : eventArgs;
 			try
 			{
 				method.Invoke(Target, args);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input (the mouse and touches the console puts down; no keyboard keys) and the orthographic Camera
+// Stand-in for Unity's Input (the mouse, touches and keys the console puts down) and the orthographic Camera
 // that maps screen points (pixels of Screen.width x Screen.height, origin bottom left) to world points.
 using System.Collections.Generic;
 using System.Linq;
@@ -59,10 +59,10 @@ namespace UnityEngine
 			return button == 0 && MouseUp;
 		}
 
-		/// <summary>The console has no keyboard: no key is held.</summary>
+		/// <summary>A key is held while the console holds it by its name ("hold LeftShift").</summary>
 		public static bool GetKey(KeyCode key)
 		{
-			return false;
+			return ConsoleInput.ActionHeld(key.ToString());
 		}
 
 		/// <summary>At the end of a frame: presses are over, new and moved touches stand still, lifted ones are gone.</summary>
