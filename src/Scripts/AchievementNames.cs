@@ -19,5 +19,6 @@ public enum AchievementNames {
     CompleteFiveOnlineMaps,
     CompleteTenOnlineMaps,
     CompleteTwentyFiveOnlineMaps,
-    CompleteFiftyOnlineMaps
+    CompleteFiftyOnlineMaps,
+    FindAllVikingStoryObjectives
 }

@@ -24,7 +24,7 @@ public class DlcPromoCard : MonoBehaviour
         {
             PurchaseDLCButton.onClick.AddListener(() =>
             {
-                DLCManager.ShowDLCStorePrompt(DLCTimePeriod, null);
+                StartCoroutine(DLCManager.ShowDLCStorePrompt(DLCTimePeriod, null));
             });
         }
 

@@ -276,6 +276,10 @@ namespace UnityEngine
 			{
 				text += " trigger " + animator.Trigger;
 			}
+			else if (component is AudioSource source)
+			{
+				text += (source.clip != null ? " " + Quote(source.clip.name) : "") + (source.isPlaying ? " playing volume " + source.volume.ToString("0.###", CultureInfo.InvariantCulture) : "");
+			}
 			if (component is Selectable selectable && !selectable.IsInteractable())
 			{
 				text += " (not interactable)";

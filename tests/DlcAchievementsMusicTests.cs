@@ -1,0 +1,249 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Issue 12: the DLC periods and story stay locked until owned (the Steam stand-in owns nothing; only a test's own call marks
+// a DLC owned), Steam achievements unlock once at their thresholds and are re-derived at the next start, and the music and
+// sounds follow the mode and the sound options.
+public class DlcAchievementsMusicTests
+{
+	const string OpenStories = "click StartGameButton";
+
+	static int Count(string text, string part)
+	{
+		return text.Split(part).Length - 1;
+	}
+
+	[Fact]
+	public void ALockedDlcAsksToOpenItsStorePageAndStaysLockedAndItsPromoCardStaysHidden()
+	{
+		using (GameRun game = new GameRun())
+		{
+			string first = game.Play("wait 6", "click Continue_Btn", OpenStories, "wait 1", "tree StorySelectionWindow(Clone)",
+				"click VikingStoryButton", "click VikingStoryButton", "tree Canvas/SafeArea", "click Yes_Btn", "wait 1", "tree VikingStoryButton",
+				"click PurchaseDLCButton", "click No_Btn", "click PurchaseDLCButton", "click Yes_Btn", "click HidePromoCardButton", "tree StorySelectionWindow(Clone)");
+
+			Assert.Contains("  StoryButton [selected]: Button, ButtonHighlight, DlcStoryButton\n    Unlocked\n  VikingStoryButton: Button, ButtonHighlight, DlcStoryButton\n    Locked\n  JapanPromoCard", first);
+			Assert.Contains("Text: TextMeshProUGUI \"This story comes with a DLC.\"", first);
+			Assert.Equal(1, Count(first, "ConfirmationWindow(Clone)"));
+			Assert.Contains("Title: TextMeshProUGUI \"Not owned\"", first);
+			Assert.Contains("ConfirmationText: TextMeshProUGUI \"This time period is a DLC. Open its store page?\"", first);
+			Assert.Contains("Steam overlay: store page of app 1000001\nVikingStoryButton: Button, ButtonHighlight, DlcStoryButton\n  Locked\n", first);
+			Assert.Equal(1, Count(first, "Steam overlay: store page of app 1000002"));
+			Assert.DoesNotContain("MapSelectionWindow", first);
+
+			string second = game.Play("wait 6", OpenStories, "wait 1", "tree StorySelectionWindow(Clone)");
+
+			Assert.Contains("  VikingStoryButton: Button, ButtonHighlight, DlcStoryButton\n    Locked\n  BackButton", second);
+		}
+	}
+
+	[Fact]
+	public void AnAchievementUnlocksOnceAtItsThresholdAndClearedMapsAreReDerivedAtTheNextStart()
+	{
+		using (GameRun game = new GameRun())
+		{
+			string first = game.Play("wait 6", "click Continue_Btn", OpenStories, "wait 1", "click StoryButton", "wait 1", "click PlayButton", "wait 3",
+				"tree GameManager", "mouseclick -4 2.5", "mouseclick -3.5 -1", "mouseclick 4 -2", "wait 2");
+
+			Assert.DoesNotContain("FindAnObjective\n", first.Substring(0, first.IndexOf("OnObjectiveCompletedEvent")));
+			Assert.Equal(1, Count(first, "Steam: achievement unlocked FindAnObjective"));
+			Assert.DoesNotContain("FindAllObjectivesOfAMap", first);
+
+			Directory.CreateDirectory(game.DataFile("SaveFiles/Progress"));
+			using (FileStream stream = File.Create(game.DataFile("SaveFiles/Progress/StoneAgeValley.dat")))
+			{
+				new BinaryFormatter().Serialize(stream, new[] { "1", "2", "3", "4" }.ToList());
+			}
+
+			string second = game.Play("wait 6", "click Continue_Btn", OpenStories, "wait 1", "click StoryButton", "wait 1", "click PlayButton", "wait 3",
+				"mouseclick -4 2.5");
+
+			Assert.Contains("Steam: achievement unlocked FindAllObjectivesOfAMap", second);
+			Assert.Contains("Steam: achievement unlocked FindAllCavemenObjectives", second);
+			Assert.DoesNotContain("FindAnObjective", second);
+			Assert.DoesNotContain("FindAllObjectivesOfFifteenMaps", second);
+			string steamFile = Directory.GetFiles(game.DataPath, "Steam_*_achievements.txt").Single();
+			Assert.Equal(new[] { "FindAllCavemenObjectives", "FindAllObjectivesOfAMap", "FindAnObjective" }, File.ReadAllLines(steamFile));
+		}
+	}
+
+	[Fact]
+	public void TheMusicChangesWithTheModeAndFollowsTheSoundOptionsAsTheClickSoundDoes()
+	{
+		using (GameRun game = new GameRun())
+		{
+			string output = game.Play("wait 6", "click Continue_Btn", "tree GameManager",
+				"click OptionsButton", "click SoundButton", "click MusicToggle", "click AmbientSoundToggle", "click BackButton", "tree GameManager", "tree ButtonSound(Clone)",
+				"click OptionsButton", "click SoundButton", "click MusicToggle", "click AmbientSoundToggle", "click BackButton", "tree ButtonSound(Clone)",
+				OpenStories, "wait 1", "click StoryButton", "wait 1", "click PlayButton", "wait 3", "tree GameManager",
+				"mouseclick -4 2.5", "tree 4");
+
+			Assert.Contains("SoundManager, AudioSource \"MenuTheme\" playing volume 0.175", output);
+			Assert.Contains("SoundManager, AudioSource \"MenuTheme\" playing volume 0\n", output);
+			Assert.Contains("ButtonSound(Clone): AudioSource \"ButtonClick\" playing volume 0\n", output);
+			Assert.Contains("ButtonSound(Clone): AudioSource \"ButtonClick\" playing volume 0.25\n", output);
+			Assert.Contains("SoundManager, AudioSource \"StoryTheme\" playing volume 0.175", output);
+			Assert.Contains("4: UniqueIdentificationComponent, SelectedObject, ClickAndDrag, InteractableObject, AudioSource \"Mammoth\" playing volume 0.25", output);
+		}
+	}
+}
+
+// The game's own classes in this process: only a test's own call may mark a DLC owned; a story's own achievement.
+public class DlcAndAchievementRulesInProcess : IDisposable
+{
+	/// <summary>The GameManager without its boot (its Awake loads the whole game): the windows need its click sound, its
+	/// story progress and its coroutines.</summary>
+	class UnbootedGameManager : GameManager
+	{
+		protected override void Awake()
+		{
+		}
+	}
+
+	static readonly AppId_t Viking = new AppId_t(1000001);
+	static readonly AppId_t Japan = new AppId_t(1000002);
+
+	readonly GameObject _canvas;
+	readonly GameObject _eventSystem;
+	readonly GameManager _manager;
+	readonly StringWriter _log = new StringWriter();
+	readonly TextWriter _console = Console.Out;
+
+	public DlcAndAchievementRulesInProcess()
+	{
+		if (Environment.GetEnvironmentVariable("GAME_DATA_PATH") == null)
+		{
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")));
+		}
+		_canvas = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/UIUtilities/Canvas"));
+		_canvas.name = "Canvas";
+		_eventSystem = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/UIUtilities/EventSystem"));
+		_manager = GameManager.Instance = new GameObject("GameManager").AddComponent<UnbootedGameManager>();
+		_manager.enabled = false;
+		Console.SetOut(_log);
+	}
+
+	public void Dispose()
+	{
+		Console.SetOut(_console);
+		SteamApps.SetDlcInstalledForTest(Viking, false);
+		SteamApps.SetDlcInstalledForTest(Japan, false);
+		DLCManager.DLCStateUpdated = null;
+		GameManager.Instance = null;
+		UnityEngine.Object.DestroyImmediate(_canvas);
+		UnityEngine.Object.DestroyImmediate(_eventSystem);
+		UnityEngine.Object.DestroyImmediate(_manager.gameObject);
+		Engine.Frame();
+	}
+
+	static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			Engine.Frame();
+		}
+	}
+
+	static LevelBuilderTimelineSelectionButton PeriodButton(TimePeriode period)
+	{
+		GameObject button = new GameObject(period.ToString());
+		button.AddComponent<Button>();
+		button.AddComponent<ButtonHighlight>();
+		GameObject lockImage = new GameObject("Lock");
+		lockImage.AddComponent<Image>();
+		lockImage.transform.SetParent(button.transform);
+		button.SetActive(false);
+		LevelBuilderTimelineSelectionButton timelineButton = button.AddComponent<LevelBuilderTimelineSelectionButton>();
+		typeof(LevelBuilderTimelineSelectionButton).GetField("LockImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.SetValue(timelineButton, lockImage.GetComponent<Image>());
+		timelineButton.LinkedTimeperiod = period;
+		button.SetActive(true);
+		return timelineButton;
+	}
+
+	static bool Locked(LevelBuilderTimelineSelectionButton button)
+	{
+		return button.transform.Find("Lock").gameObject.activeSelf;
+	}
+
+	[Fact]
+	public void ADlcPeriodAndStoryStayLockedUnpaidAndOpenOnceOwned()
+	{
+		LevelBuilderTimelineSelectionButton prehistory = PeriodButton(TimePeriode.Prehistory);
+		LevelBuilderTimelineSelectionButton viking = PeriodButton(TimePeriode.Viking);
+		StorySelectionUIWindow stories = StorySelectionUIWindow.OpenWindow();
+		Frames(2);
+		Transform vikingStory = stories.transform.Find("VikingStoryButton");
+
+		Assert.False(Locked(prehistory));
+		Assert.True(Locked(viking));
+		Assert.True(vikingStory.Find("Locked").gameObject.activeSelf);
+
+		bool? unlocked = null;
+		viking.StartCoroutine(DLCManager.ShowDLCStorePrompt(TimePeriode.Viking, result => unlocked = result));
+		Frames(2);
+		Assert.Equal("This time period is a DLC. Open its store page?", GameManager.ConfirmationWindow.transform.Find("ConfirmationText").GetComponent<TMPro.TextMeshProUGUI>().text);
+		GameManager.ConfirmationWindow.transform.Find("2Buttons/Yes_Btn").GetComponent<Button>().onClick.Invoke();
+		Frames(2);
+
+		Assert.Contains("Steam overlay: store page of app 1000001", _log.ToString());
+		Assert.False(unlocked);
+		Assert.True(Locked(viking));
+		vikingStory.GetComponent<Button>().onClick.Invoke();
+		Frames(2);
+		Assert.True(GameManager.ConfirmationWindow != null);
+		Assert.True(MapSelectionUIWindow.ActiveUIWindow == null);
+		GameManager.ConfirmationWindow.transform.Find("2Buttons/No_Btn").GetComponent<Button>().onClick.Invoke();
+		Frames(2);
+
+		SteamApps.SetDlcInstalledForTest(Viking);
+		viking.gameObject.SetActive(false);
+		viking.gameObject.SetActive(true);
+		stories = StorySelectionUIWindow.OpenWindow();
+		Frames(2);
+
+		Assert.False(Locked(viking));
+		Assert.True(stories.transform.Find("VikingStoryButton/Unlocked").gameObject.activeSelf);
+		Assert.NotNull(stories.transform.Find("JapanPromoCard"));
+		stories.transform.Find("VikingStoryButton").GetComponent<Button>().onClick.Invoke();
+		Frames(2);
+
+		Assert.True(GameManager.ConfirmationWindow == null);
+		Assert.Equal("VikingMapSelectionWindow(Clone)", MapSelectionUIWindow.ActiveUIWindow.name);
+		Assert.Equal("Fjord Landing", MapSelectionUIWindow.ActiveUIWindow.transform.Find("Scroll View/Viewport/Content/Map1/MapName").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+		MapSelectionUIWindow.ActiveUIWindow.Close();
+		UnityEngine.Object.DestroyImmediate(prehistory.gameObject);
+		UnityEngine.Object.DestroyImmediate(viking.gameObject);
+	}
+
+	[Fact]
+	public void AStorysOwnAchievementWaitsForEveryMapOfThatStory()
+	{
+		GameObject achievements = new GameObject("Achievements");
+		achievements.AddComponent<AchievementManager>();
+		for (int i = 0; i < 10 && !SteamAchievementManager.Initialized; i++)
+		{
+			Engine.Frame();
+		}
+		LevelData baseStory = Resources.Load<LevelData>("Data/LevelData");
+		LevelData vikingStory = Resources.Load<LevelData>("Data/DLC/VikingStory");
+
+		AchievementManager.Instance.MapCompleted(baseStory, "StoneAgeValley");
+		AchievementManager.Instance.MapCompleted(vikingStory, "FjordLanding");
+		Assert.Contains("Steam: achievement unlocked FindAllObjectivesOfAMap", _log.ToString());
+		Assert.DoesNotContain("FindAllVikingStoryObjectives", _log.ToString());
+
+		AchievementManager.Instance.MapCompleted(vikingStory, "EasternShores");
+		AchievementManager.Instance.MapCompleted(vikingStory, "EasternShores");
+		Assert.Single(_log.ToString().Split('\n'), line => line == "Steam: achievement unlocked FindAllVikingStoryObjectives");
+
+		UnityEngine.Object.DestroyImmediate(achievements);
+	}
+}
