@@ -44,6 +44,27 @@ public class DlcAchievementsMusicTests
 	}
 
 	[Fact]
+	public void ADlcPeriodInTheBuilderShowsItsLockAndAsksUnpaidWhileABasePeriodOpens()
+	{
+		using (GameRun game = new GameRun())
+		{
+			string output = game.Play(LevelEditorTests.NewMap.Concat(new[]
+			{
+				"click TimeSelectionButton", "click TimeLineObject/Viking", "tree TimeSelection", "tree ConfirmationWindow(Clone)", "click Yes_Btn", "wait 1", "tree TimeLineObject",
+				"click TimeLineObject/Egypt", "tree Canvas/SafeArea"
+			}).ToArray());
+
+			Assert.Contains("    Western: Image, Button, ButtonHighlight, LevelBuilderTimelineSelectionButton\n    Viking: Image, Button, ButtonHighlight, LevelBuilderTimelineSelectionButton\n      Lock: Image\n    Japan: Image, Button, ButtonHighlight, LevelBuilderTimelineSelectionButton\n      Lock: Image\n", output);
+			Assert.Contains("DLCTooltipBox: Image, ScalingTooltipBox\n    Text: TextMeshProUGUI \"This time period comes with a DLC.\"", output);
+			Assert.Contains("ConfirmationText: TextMeshProUGUI \"This time period is a DLC. Open its store page?\"", output);
+			Assert.Contains("Steam overlay: store page of app 1000001\nTimeLineObject\n  Prehistory: Image, Button, ButtonHighlight, LevelBuilderTimelineSelectionButton\n", output);
+			Assert.Contains("  Viking: Image, Button, ButtonHighlight, LevelBuilderTimelineSelectionButton\n    Lock: Image\n", output);
+			Assert.Matches("TopContent: .*\n +Pyramid: Image, Button, ListItem", output);
+			Assert.Equal(1, Count(output, "ConfirmationWindow(Clone)"));
+		}
+	}
+
+	[Fact]
 	public void AnAchievementUnlocksOnceAtItsThresholdAndClearedMapsAreReDerivedAtTheNextStart()
 	{
 		using (GameRun game = new GameRun())
@@ -126,6 +147,7 @@ public class DlcAndAchievementRulesInProcess : IDisposable
 		_eventSystem = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/UIUtilities/EventSystem"));
 		_manager = GameManager.Instance = new GameObject("GameManager").AddComponent<UnbootedGameManager>();
 		_manager.enabled = false;
+		Directory.CreateDirectory(Application.persistentDataPath);
 		Console.SetOut(_log);
 	}
 
@@ -140,6 +162,10 @@ public class DlcAndAchievementRulesInProcess : IDisposable
 		UnityEngine.Object.DestroyImmediate(_eventSystem);
 		UnityEngine.Object.DestroyImmediate(_manager.gameObject);
 		Engine.Frame();
+		if (Path.GetFileName(Application.persistentDataPath).StartsWith("game-test-"))
+		{
+			Directory.Delete(Application.persistentDataPath, true);
+		}
 	}
 
 	static void Frames(int count)
@@ -223,8 +249,8 @@ public class DlcAndAchievementRulesInProcess : IDisposable
 		UnityEngine.Object.DestroyImmediate(viking.gameObject);
 	}
 
-	[Fact]
-	public void AStorysOwnAchievementWaitsForEveryMapOfThatStory()
+	/// <summary>The achievement manager as the GameManager adds it, once Steam has delivered the user's achievements.</summary>
+	static GameObject StartAchievements()
 	{
 		GameObject achievements = new GameObject("Achievements");
 		achievements.AddComponent<AchievementManager>();
@@ -232,6 +258,13 @@ public class DlcAndAchievementRulesInProcess : IDisposable
 		{
 			Engine.Frame();
 		}
+		return achievements;
+	}
+
+	[Fact]
+	public void AStorysOwnAchievementWaitsForEveryMapOfThatStory()
+	{
+		GameObject achievements = StartAchievements();
 		LevelData baseStory = Resources.Load<LevelData>("Data/LevelData");
 		LevelData vikingStory = Resources.Load<LevelData>("Data/DLC/VikingStory");
 
@@ -243,6 +276,27 @@ public class DlcAndAchievementRulesInProcess : IDisposable
 		AchievementManager.Instance.MapCompleted(vikingStory, "EasternShores");
 		AchievementManager.Instance.MapCompleted(vikingStory, "EasternShores");
 		Assert.Single(_log.ToString().Split('\n'), line => line == "Steam: achievement unlocked FindAllVikingStoryObjectives");
+
+		UnityEngine.Object.DestroyImmediate(achievements);
+	}
+
+	[Fact]
+	public void OnlineClearsCountEachMapOnce()
+	{
+		GameObject achievements = StartAchievements();
+
+		AchievementManager.Instance.OnlineMapCompleted("Harbour");
+		AchievementManager.Instance.OnlineMapCompleted("Harbour");
+		foreach (string map in new[] { "Desert", "Forest", "Tower" })
+		{
+			AchievementManager.Instance.OnlineMapCompleted(map);
+		}
+		Assert.Contains("Steam: achievement unlocked CompleteAnOnlineMap", _log.ToString());
+		Assert.DoesNotContain("CompleteFiveOnlineMaps", _log.ToString());
+
+		AchievementManager.Instance.OnlineMapCompleted("Village");
+		Assert.Contains("Steam: achievement unlocked CompleteFiveOnlineMaps", _log.ToString());
+		Assert.DoesNotContain("CompleteTenOnlineMaps", _log.ToString());
 
 		UnityEngine.Object.DestroyImmediate(achievements);
 	}
