@@ -133,8 +133,9 @@ public static class Program
 				_db.Users.Add(new User { Id = _db.Users.Count + 1, Console = args[0], UniqueId = args[1], Name = args[2] });
 				return "0";
 		}
-		// Every other request names its user by remote id and unique id, after the request's own arguments.
-		User sender = _db.Users.FirstOrDefault(u => u.Id.ToString() == args[args.Length - 2] && u.UniqueId == args[args.Length - 1]);
+		// Every other request names its user by remote id and unique id: the map list before its own arguments, the rest after them.
+		int idAt = endpoint == "Secured_CollectAllOnlineLevels_New_WithPS.php" ? 0 : args.Length - 2;
+		User sender = _db.Users.FirstOrDefault(u => u.Id.ToString() == args[idAt] && u.UniqueId == args[idAt + 1]);
 		if (sender == null)
 		{
 			return "2\tunknown user";
@@ -245,7 +246,7 @@ public static class Program
 			case 3: maps = maps.OrderByDescending(m => m.Plays == 0 ? 0 : (float)m.Clears / m.Plays); break;
 			case 4: maps = maps.OrderByDescending(m => m.CreationTime).ThenByDescending(m => m.Id); break;
 			case 5: maps = maps.OrderBy(m => m.CreationTime).ThenBy(m => m.Id); break;
-			default: maps = maps.OrderByDescending(m => m.Likes.Count); break;
+			default: maps = maps.OrderByDescending(m => m.Likes.Count / Math.Max(1f, m.Likes.Count + m.Dislikes.Count)); break;
 		}
 		List<Map> all = maps.ToList();
 		List<object> reply = new List<object> { "0" };

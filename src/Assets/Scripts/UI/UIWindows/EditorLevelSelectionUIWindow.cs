@@ -193,7 +193,7 @@ public class EditorLevelSelectionUIWindow : UIWindow
         }
         else
         {
-            StartCoroutine(DBManager.GetAllRemoteLevels((int)_currentvisualMode, _currentplayerSearchName, _currentplayerSearchName, AMOUNT_OF_BUTTONS_PER_PAGE, _currentPageIndex, (int)_currentSortingMode));
+            StartCoroutine(DBManager.GetAllRemoteLevels((int)_currentvisualMode, _currentplayerSearchName, _currentmapSearchName, AMOUNT_OF_BUTTONS_PER_PAGE, _currentPageIndex, (int)_currentSortingMode));
         }
 
         if (GameManager.Instance.CurrentOnlineState == OnlineState.Offline)
