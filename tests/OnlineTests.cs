@@ -1,0 +1,159 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using Xunit;
+
+/// <summary>Online maps against the server stand-in: sign-in, browsing, my maps, downloads.</summary>
+public class OnlineTests
+{
+	const string MapData = "AAAA";
+
+	/// <summary>Server data with two players (Alice 1, Bob 2; the game's player registers as 3) and these maps.</summary>
+	static string Seed(params object[] maps)
+	{
+		return JsonSerializer.Serialize(new
+		{
+			Users = new[] { new { Id = 1, Console = "0", UniqueId = "111", Name = "Alice" }, new { Id = 2, Console = "0", UniqueId = "222", Name = "Bob" } },
+			Maps = maps
+		});
+	}
+
+	static object Map(int id, string name, int owner, int likes = 0, int[] playedBy = null)
+	{
+		return new
+		{
+			Id = id, Name = name, OwnerId = owner, Data = MapData, CreationTime = 1700000000 + id, Plays = 10, Clears = 4,
+			Likes = Enumerable.Range(10, likes).ToArray(), Dislikes = new int[0], PlayedBy = playedBy ?? new int[0], CompletedBy = new int[0], ReportedBy = new int[0]
+		};
+	}
+
+	/// <summary>What each "tree" of this root printed, in order (each piece runs to the next tree of it).</summary>
+	static string[] Trees(string output, string root)
+	{
+		return output.Split("\n" + root + "\n").Skip(1).ToArray();
+	}
+
+	static int Count(string text, string part)
+	{
+		return text.Split(part).Length - 1;
+	}
+
+	[Fact]
+	public void TheFirstSignInRegistersLaterOnesSignInAndAServerDownGivesTheConnectionError()
+	{
+		using (GameServerRun server = new GameServerRun())
+		using (GameRun game = new GameRun())
+		{
+			game.Settings["http_proxy"] = server.Proxy;
+
+			string first = game.Play("wait 6", "click Continue_Btn", "click OnlineMaps", "wait 5", "tree Canvas/SafeArea");
+
+			Assert.Contains("OnlineMenuUIWindow(Clone)", first);
+			Assert.Contains("RegisterRemotePlayer", first);
+			Assert.True(first.IndexOf("RegisterRemotePlayer") < first.IndexOf("Signed in player"));
+			Assert.Contains("\"Name\":\"Player\"", server.Data());
+
+			string second = game.Play("wait 6", "click OnlineMaps", "wait 5", "tree Canvas/SafeArea");
+
+			Assert.Contains("Signed in player", second);
+			Assert.DoesNotContain("RegisterRemotePlayer", second);
+			Assert.Single(JsonDocument.Parse(server.Data()).RootElement.GetProperty("Users").EnumerateArray());
+
+			server.Stop();
+			string down = game.Play("wait 6", "click OnlineMaps", "wait 8", "tree Canvas/SafeArea");
+
+			Assert.Contains("result: Offline", down);
+			Assert.Contains("Title: TextMeshProUGUI \"No connection\"", down);
+			Assert.Contains("OnlineMenuUIWindow(Clone)", down);
+		}
+	}
+
+	[Fact]
+	public void TheBrowserShowsTwentyMapsAPageAndSearchesAndFiltersOnTheServer()
+	{
+		object[] maps = Enumerable.Range(1, 21).Select(i => Map(i, "Map number " + i, i % 2 + 1, i == 7 ? 2 : 0, i == 4 ? new[] { 3 } : null)).ToArray();
+		using (GameServerRun server = new GameServerRun(Seed(maps.Append(Map(22, "Castle Hunt", 2)).ToArray())))
+		using (GameRun game = new GameRun())
+		{
+			game.Settings["http_proxy"] = server.Proxy;
+
+			string output = game.Play("wait 6", "click Continue_Btn", "click OnlineMaps", "wait 5", "click OnlineButton", "wait 5", "tree Content", "tree NextButton",
+				"click NextButton", "wait 2", "tree Content",
+				"type SearchPlayerInput bob", "wait 2", "tree Content",
+				"type SearchMapInput castle", "wait 2", "tree Content",
+				"type SearchPlayerInput alice", "wait 2", "tree Content", "tree NoneWereFoundText",
+				"click PlayedLevelsButton", "wait 2", "tree Content");
+			string[] pages = Trees(output, "Content");
+
+			Assert.Equal(20, Count(pages[0], "NameOfTheMap"));
+			Assert.StartsWith("  ExampleButton(Clone): Image, Button\n    NameOfTheMap: TextMeshProUGUI \"Map number 7\"\n    NameOfThePlayer: TextMeshProUGUI \"Bob\"", pages[0]);
+			Assert.Contains("ClearPercent: TextMeshProUGUI \"40%\"", pages[0]);
+			Assert.Contains("NextButton: Image, Button\n", output);
+			Assert.Equal(2, Count(pages[1], "NameOfTheMap"));
+			Assert.Equal(12, Count(pages[2], "NameOfThePlayer: TextMeshProUGUI \"Bob\""));
+			Assert.Equal(12, Count(pages[2], "NameOfTheMap"));
+			Assert.Equal(1, Count(pages[3], "NameOfTheMap"));
+			Assert.Contains("\"Castle Hunt\"", pages[3]);
+			Assert.Equal(0, Count(pages[4], "NameOfTheMap"));
+			Assert.Contains("NoneWereFoundText: TextMeshProUGUI \"No maps were found.\"", output);
+			Assert.Equal(1, Count(pages[5], "NameOfTheMap"));
+			Assert.Contains("\"Map number 4\"", pages[5]);
+			Assert.Contains("Played: TextMeshProUGUI \"Played\"", pages[5]);
+		}
+	}
+
+	[Fact]
+	public void MyMapsShowsThePlayersMapsAndDeletesOneAfterAsking()
+	{
+		using (GameServerRun server = new GameServerRun(Seed(Map(1, "Stone Circle", 3, 2), Map(2, "Old Harbour", 3), Map(3, "Castle Hunt", 1))))
+		using (GameRun game = new GameRun())
+		{
+			game.Settings["http_proxy"] = server.Proxy;
+
+			string output = game.Play("wait 6", "click Continue_Btn", "click OnlineMaps", "wait 5", "click MyMapsButton", "wait 5", "tree Content",
+				"click MapInfoButton", "wait 1", "tree MyMapsInformationUIWindow(Clone)", "click Close_Btn",
+				"click DeleteButton", "wait 1", "tree ConfirmationWindow(Clone)", "click No_Btn", "wait 1", "tree Content",
+				"click DeleteButton", "wait 1", "click Yes_Btn", "wait 5", "tree Content");
+			string[] lists = Trees(output, "Content");
+
+			Assert.Equal(2, Count(lists[0], "NameOfTheMap"));
+			Assert.True(lists[0].IndexOf("Stone Circle") < lists[0].IndexOf("Old Harbour"));
+			Assert.DoesNotContain("Castle Hunt", lists[0]);
+			Assert.Contains("LevelName: TextMeshProUGUI \"Stone Circle\"\n  LikeLabel: TextMeshProUGUI \"Likes\", Localize\n  LikeText: TextMeshProUGUI \"2\"", output);
+			Assert.Contains("PlayedText: TextMeshProUGUI \"10\"", output);
+			Assert.Contains("ConfirmationText: TextMeshProUGUI \"Remove this map from the online maps?\"", output);
+			Assert.Equal(2, Count(lists[1], "NameOfTheMap"));
+			Assert.Equal(1, Count(lists[2], "NameOfTheMap"));
+			Assert.Contains("Old Harbour", lists[2]);
+			Assert.DoesNotContain("Stone Circle", server.Data());
+		}
+	}
+
+	[Fact]
+	public void DownloadedMapsAreKeptAndListedWhenTheServerIsDown()
+	{
+		using (GameServerRun server = new GameServerRun(Seed(Map(1, "Stone Circle", 1, 1), Map(2, "Old Harbour", 2))))
+		using (GameRun game = new GameRun())
+		{
+			game.Settings["http_proxy"] = server.Proxy;
+			string downloaded = game.DataFile("LocalFiles/DownloadedMaps/Stone Circle_1.hidden");
+
+			string online = game.Play("wait 6", "click Continue_Btn", "click OnlineMaps", "wait 5", "click OnlineButton", "wait 5",
+				"click FavoriteMapButton", "click DownloadMapButton", "wait 4", "tree ExampleButton(Clone)/DownloadMapButton");
+
+			Assert.Contains("DownloadMapButton: Image, Button\n  Download: Image\n  FillAmount: Image\n  Remove: Image", online);
+			Assert.Equal(MapData, File.ReadAllText(downloaded));
+			Assert.True(File.Exists(game.DataFile("LocalFiles/OnlineMapInfo/DownloadedMapInfo.hidden")));
+			Assert.True(File.Exists(game.DataFile("SaveFiles/OnlineMapInfo/FavoriteMaps.hidden")));
+
+			server.Stop();
+			string offline = game.Play("wait 6", "click OnlineMaps", "wait 8", "click OK_Btn", "click OnlineButton", "wait 8", "tree Content", "tree AllMapsButton");
+			string list = Trees(offline, "Content")[0];
+
+			Assert.Equal(1, Count(list, "NameOfTheMap"));
+			Assert.Contains("\"Stone Circle\"", list);
+			Assert.Contains("AllMapsButton: Image, Button (not interactable)", offline);
+		}
+	}
+}
