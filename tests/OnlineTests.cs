@@ -7,7 +7,15 @@ using Xunit;
 /// <summary>Online maps against the server stand-in: sign-in, browsing, my maps, downloads.</summary>
 public class OnlineTests
 {
-	const string MapData = "AAAA";
+	// A map the game's own save wrote: the story's Stone Age Valley (four objectives).
+	static readonly string MapData = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/SaveLoad/SaveFiles/Story/StoneAgeValley.txt"));
+
+	// The knight inside the castle (the first click opens it), the mammoth, the boulder, and the walking caveman wherever he is on his path.
+	static readonly string[] FindEveryObjective = new[] { "mouseclick 0.5 -1", "mouseclick 0.5 -1", "mouseclick -4 2.5", "mouseclick 4 -2" }
+		.Concat(new[] { "-5 -1", "-4.5 -1", "-4 -1", "-3.5 -1", "-3 -1", "-2.5 -1", "-2.5 -1.5", "-2.5 -2", "-2.5 -2.5", "-2.5 -3" }.Select(point => "mouseclick " + point))
+		.Append("wait 5").ToArray();
+
+	static readonly string[] OpenOnlineMaps = { "wait 6", "click Continue_Btn", "click OnlineMaps", "wait 5", "click OnlineButton", "wait 5" };
 
 	/// <summary>Server data with two players (Alice 1, Bob 2; the game's player registers as 3) and these maps.</summary>
 	static string Seed(params object[] maps)
@@ -148,12 +156,63 @@ public class OnlineTests
 			Assert.True(File.Exists(game.DataFile("SaveFiles/OnlineMapInfo/FavoriteMaps.hidden")));
 
 			server.Stop();
-			string offline = game.Play("wait 6", "click OnlineMaps", "wait 8", "click OK_Btn", "click OnlineButton", "wait 8", "tree Content", "tree AllMapsButton");
+			string offline = game.Play(new[] { "wait 6", "click OnlineMaps", "wait 8", "click OK_Btn", "click OnlineButton", "wait 8", "tree Content", "tree AllMapsButton",
+				"click ExampleButton(Clone)", "click PlayButton", "wait 10", "tree MapNameText" }.Concat(FindEveryObjective).Append("tree ConfirmationWindow(Clone)").ToArray());
 			string list = Trees(offline, "Content")[0];
 
 			Assert.Equal(1, Count(list, "NameOfTheMap"));
 			Assert.Contains("\"Stone Circle\"", list);
 			Assert.Contains("AllMapsButton: Image, Button (not interactable)", offline);
+			Assert.Contains("MapNameText: TextMeshProUGUI \"Stone Circle\"", offline);
+			Assert.Equal(4, Count(offline, "OnObjectiveCompletedEvent"));
+			Assert.Contains("ConfirmationText: TextMeshProUGUI \"You cannot vote while offline.\"", offline);
+		}
+	}
+
+	[Fact]
+	public void PlayingAMapCountsThePlayAndClearingItOpensTheVoteWhichTheServerCounts()
+	{
+		using (GameServerRun server = new GameServerRun(Seed(Map(1, "Stone Circle", 1))))
+		using (GameRun game = new GameRun())
+		{
+			game.Settings["http_proxy"] = server.Proxy;
+
+			string output = game.Play(OpenOnlineMaps.Concat(new[] { "click ExampleButton(Clone)", "click ExampleButton(Clone)", "wait 14", "tree MapNameText" })
+				.Concat(FindEveryObjective).Concat(new[] { "tree VotingWindow(Clone)", "click LikeButton", "wait 14", "tree Content" }).ToArray());
+			JsonElement map = JsonDocument.Parse(server.Data()).RootElement.GetProperty("Maps")[0];
+
+			Assert.Contains("MapNameText: TextMeshProUGUI \"Stone Circle\"", output);
+			Assert.Equal(4, Count(output, "OnObjectiveCompletedEvent"));
+			Assert.Contains("Steam: achievement unlocked CompleteAnOnlineMap", output);
+			Assert.Contains("VotingWindow(Clone): VotingUIWindow\n  Title: TextMeshProUGUI \"Map cleared!\"", output);
+			Assert.Contains("Cleared: TextMeshProUGUI \"Cleared\"", Trees(output, "Content")[0]);
+			Assert.Contains("Played: TextMeshProUGUI \"Played\"", Trees(output, "Content")[0]);
+			Assert.Equal("11 5 1 1 [3] [3] [3] []", string.Join(" ", map.GetProperty("Plays").GetInt32(), map.GetProperty("Clears").GetInt32(), map.GetProperty("Loads").GetInt32(),
+				map.GetProperty("Likes").GetArrayLength(), map.GetProperty("Likes"), map.GetProperty("PlayedBy"), map.GetProperty("CompletedBy"), map.GetProperty("Dislikes")));
+		}
+	}
+
+	[Fact]
+	public void ThePauseMenuOfAnOnlineMapGoesBackToTheOnlineMapsAndReportsTheMap()
+	{
+		using (GameServerRun server = new GameServerRun(Seed(Map(1, "Stone Circle", 1))))
+		using (GameRun game = new GameRun())
+		{
+			game.Settings["http_proxy"] = server.Proxy;
+
+			string output = game.Play(OpenOnlineMaps.Concat(new[] { "click StartRandomLevel", "wait 14", "click MenuButton", "wait 1", "tree IngamePauseUIWindow(Clone)",
+				"click OnlineMap", "wait 14", "tree Content", "click ExampleButton(Clone)", "click PlayButton", "wait 14",
+				"click MenuButton", "wait 1", "click ReportMapButton", "wait 1", "tree ConfirmationWindow(Clone)", "click Yes_Btn", "wait 4", "click Yes_Btn", "wait 5",
+				"tree Canvas/SafeArea" }).ToArray());
+
+			Assert.Contains("OnlineMap: Button, ButtonHighlight\n      Text: TextMeshProUGUI \"Online maps\"", output);
+			Assert.Contains("ReportMapButton: Button, ButtonHighlight", output);
+			Assert.DoesNotContain("ChooseMap", output);
+			Assert.Contains("NameOfTheMap: TextMeshProUGUI \"Stone Circle\"", Trees(output, "Content")[0]);
+			Assert.Contains("Title: TextMeshProUGUI \"Report this map as inappropriate?\"", output);
+			Assert.Contains("MainMenuWindow(Clone)", output);
+			Assert.Contains("\"ReportedBy\":[3]", server.Data());
+			Assert.Contains("\"Plays\":12", server.Data());
 		}
 	}
 }
