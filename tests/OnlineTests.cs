@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.Json;
 using Xunit;
 
@@ -40,6 +41,15 @@ public class OnlineTests
 	static string[] Trees(string output, string root)
 	{
 		return output.Split("\n" + root + "\n").Skip(1).ToArray();
+	}
+
+	/// <summary>A list file of OnlineMapDataSaveLoad: Base64 of a BinaryFormatter string holding JSON.</summary>
+	static JsonDocument Stored(string path)
+	{
+		using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(File.ReadAllText(path))))
+		{
+			return JsonDocument.Parse((string)new BinaryFormatter().Deserialize(stream));
+		}
 	}
 
 	static int Count(string text, string part)
@@ -87,7 +97,7 @@ public class OnlineTests
 			game.Settings["http_proxy"] = server.Proxy;
 
 			string output = game.Play("wait 6", "click Continue_Btn", "click OnlineMaps", "wait 5", "click OnlineButton", "wait 5", "tree Content", "tree NextButton",
-				"click NextButton", "wait 2", "tree Content",
+				"choose OrderByDropdown 4", "wait 2", "tree Content", "click NextButton", "wait 2", "tree Content",
 				"type SearchPlayerInput bob", "wait 2", "tree Content",
 				"type SearchMapInput castle", "wait 2", "tree Content",
 				"type SearchPlayerInput alice", "wait 2", "tree Content", "tree NoneWereFoundText",
@@ -98,16 +108,18 @@ public class OnlineTests
 			Assert.StartsWith("  ExampleButton(Clone): Image, Button\n    NameOfTheMap: TextMeshProUGUI \"Map number 7\"\n    NameOfThePlayer: TextMeshProUGUI \"Bob\"", pages[0]);
 			Assert.Contains("ClearPercent: TextMeshProUGUI \"40%\"", pages[0]);
 			Assert.Contains("NextButton: Image, Button\n", output);
-			Assert.Equal(2, Count(pages[1], "NameOfTheMap"));
-			Assert.Equal(12, Count(pages[2], "NameOfThePlayer: TextMeshProUGUI \"Bob\""));
-			Assert.Equal(12, Count(pages[2], "NameOfTheMap"));
-			Assert.Equal(1, Count(pages[3], "NameOfTheMap"));
-			Assert.Contains("\"Castle Hunt\"", pages[3]);
-			Assert.Equal(0, Count(pages[4], "NameOfTheMap"));
+			Assert.StartsWith("  ExampleButton(Clone): Image, Button\n    NameOfTheMap: TextMeshProUGUI \"Castle Hunt\"", pages[1]);
+			Assert.Equal(2, Count(pages[2], "NameOfTheMap"));
+			Assert.True(pages[2].IndexOf("\"Map number 2\"") < pages[2].IndexOf("\"Map number 1\""));
+			Assert.Equal(12, Count(pages[3], "NameOfThePlayer: TextMeshProUGUI \"Bob\""));
+			Assert.Equal(12, Count(pages[3], "NameOfTheMap"));
+			Assert.Equal(1, Count(pages[4], "NameOfTheMap"));
+			Assert.Contains("\"Castle Hunt\"", pages[4]);
+			Assert.Equal(0, Count(pages[5], "NameOfTheMap"));
 			Assert.Contains("NoneWereFoundText: TextMeshProUGUI \"No maps were found.\"", output);
-			Assert.Equal(1, Count(pages[5], "NameOfTheMap"));
-			Assert.Contains("\"Map number 4\"", pages[5]);
-			Assert.Contains("Played: TextMeshProUGUI \"Played\"", pages[5]);
+			Assert.Equal(1, Count(pages[6], "NameOfTheMap"));
+			Assert.Contains("\"Map number 4\"", pages[6]);
+			Assert.Contains("Played: TextMeshProUGUI \"Played\"", pages[6]);
 		}
 	}
 
@@ -148,12 +160,14 @@ public class OnlineTests
 			string downloaded = game.DataFile("LocalFiles/DownloadedMaps/Stone Circle_1.hidden");
 
 			string online = game.Play("wait 6", "click Continue_Btn", "click OnlineMaps", "wait 5", "click OnlineButton", "wait 5",
-				"click FavoriteMapButton", "click DownloadMapButton", "wait 4", "tree ExampleButton(Clone)/DownloadMapButton");
+				"click DownloadMapButton", "wait 4", "click DownloadMapButton", "tree ExampleButton(Clone)/DownloadMapButton", "tree FavoriteMapsButton",
+				"click FavoriteMapButton", "click FavoriteMapButton", "click FavoriteMapButton", "click DownloadMapButton", "wait 4", "tree ExampleButton(Clone)/DownloadMapButton");
 
+			Assert.Contains("DownloadMapButton: Image, Button\n  Download: Image\n  FillAmount: Image\nFavoriteMapsButton", online);
 			Assert.Contains("DownloadMapButton: Image, Button\n  Download: Image\n  FillAmount: Image\n  Remove: Image", online);
 			Assert.Equal(MapData, File.ReadAllText(downloaded));
+			Assert.Equal(new[] { "Stone Circle" }, Stored(game.DataFile("SaveFiles/OnlineMapInfo/FavoriteMaps.hidden")).RootElement.GetProperty("MapList").EnumerateArray().Select(map => map.GetProperty("LevelName").GetString()));
 			Assert.True(File.Exists(game.DataFile("LocalFiles/OnlineMapInfo/DownloadedMapInfo.hidden")));
-			Assert.True(File.Exists(game.DataFile("SaveFiles/OnlineMapInfo/FavoriteMaps.hidden")));
 
 			server.Stop();
 			string offline = game.Play(new[] { "wait 6", "click OnlineMaps", "wait 8", "click OK_Btn", "click OnlineButton", "wait 8", "tree Content", "tree AllMapsButton",
