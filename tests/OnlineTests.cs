@@ -43,10 +43,10 @@ public class OnlineTests
 		return output.Split("\n" + root + "\n").Skip(1).ToArray();
 	}
 
-	/// <summary>A list file of OnlineMapDataSaveLoad: Base64 of a BinaryFormatter string holding JSON.</summary>
-	static JsonDocument Stored(string path)
+	/// <summary>A map or a list file as the game writes them: Base64 of a BinaryFormatter string holding JSON.</summary>
+	static JsonDocument Stored(string text)
 	{
-		using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(File.ReadAllText(path))))
+		using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(text)))
 		{
 			return JsonDocument.Parse((string)new BinaryFormatter().Deserialize(stream));
 		}
@@ -166,7 +166,7 @@ public class OnlineTests
 			Assert.Contains("DownloadMapButton: Image, Button\n  Download: Image\n  FillAmount: Image\nFavoriteMapsButton", online);
 			Assert.Contains("DownloadMapButton: Image, Button\n  Download: Image\n  FillAmount: Image\n  Remove: Image", online);
 			Assert.Equal(MapData, File.ReadAllText(downloaded));
-			Assert.Equal(new[] { "Stone Circle" }, Stored(game.DataFile("SaveFiles/OnlineMapInfo/FavoriteMaps.hidden")).RootElement.GetProperty("MapList").EnumerateArray().Select(map => map.GetProperty("LevelName").GetString()));
+			Assert.Equal(new[] { "Stone Circle" }, Stored(File.ReadAllText(game.DataFile("SaveFiles/OnlineMapInfo/FavoriteMaps.hidden"))).RootElement.GetProperty("MapList").EnumerateArray().Select(map => map.GetProperty("LevelName").GetString()));
 			Assert.True(File.Exists(game.DataFile("LocalFiles/OnlineMapInfo/DownloadedMapInfo.hidden")));
 
 			server.Stop();
@@ -227,6 +227,43 @@ public class OnlineTests
 			Assert.Contains("MainMenuWindow(Clone)", output);
 			Assert.Contains("\"ReportedBy\":[3]", server.Data());
 			Assert.Contains("\"Plays\":12", server.Data());
+		}
+	}
+
+	[Fact]
+	public void ASavedMapIsPlayedThroughThenPublishedOnceUnderAnAllowedFreeName()
+	{
+		using (GameServerRun server = new GameServerRun(Seed(Map(1, "Castle Hunt", 1))))
+		using (GameRun game = new GameRun())
+		{
+			game.Settings["http_proxy"] = server.Proxy;
+			// Five objectives: the boulder, the caveman and the mammoth of the Stone Age, Egypt's pharaoh and pyramid.
+			string[] objectives = { "Boulder -4 0", "Characters/CategoryButton", "Caveman -2 -2.5", "Mammoth 0 2.5", "Egypt", "Pharaoh 2 0", "Structures/CategoryButton", "Pyramid 5 2" };
+			string[] build = objectives.SelectMany(item => item.Contains(' ')
+				? new[] { "click " + item.Split(' ')[0], "mouseclick " + item.Substring(item.IndexOf(' ') + 1), "click IsObjectiveButton", "click 2Buttons/No_Btn" }
+				: new[] { "click " + item }).ToArray();
+			string[] names = { "Map", "bastard map", "Castle Hunt", "Five finds" };
+
+			string output = game.Play(new[] { "wait 6", "click Continue_Btn", "click EditorButton", "wait 1", "click NewGameButton", "wait 3", "click BackButton" }.Concat(build)
+				.Concat(new[] { "press Deselect", "click SaveLoadButton", "click SaveButton", "type SaveFileNameInput Five finds", "click SaveUIWindow(Clone)/SaveButton", "wait 1",
+					"click SaveLoadButton", "click PublishButton", "wait 1", "click Yes_Btn", "wait 12", "tree ConfirmationText", "click OK_Btn" })
+				.Concat(new[] { "-4 0", "-2 -2.5", "0 2.5", "2 0", "5 2" }.Select(point => "mouseclick " + point))
+				.Concat(new[] { "wait 3", "tree RemoteSaveUIWindow(Clone)" })
+				.Concat(names.SelectMany(name => new[] { "type RemoteSaveMapName " + name, "click RemoteSaveButton", "wait 10", "tree ConfirmationText", "click OK_Btn" }))
+				.Concat(new[] { "wait 2", "click SaveLoadButton", "click PublishButton", "wait 1", "tree ConfirmationText" }).ToArray());
+			string[] dialogs = output.Split('\n').Where(line => line.StartsWith("ConfirmationText: ")).ToArray();
+			JsonElement published = JsonDocument.Parse(server.Data()).RootElement.GetProperty("Maps")[1];
+			string saved = File.ReadAllText(game.DataFile("SaveFiles/Maps/Five finds.hidden"));
+
+			Assert.Equal(new[] { "Find all objectives of your map before publishing it.", "This name is not allowed.", "This name is not allowed.", "This name is already taken.",
+				"Your map has been published.", "This map has been published already." }, dialogs.Select(line => line.Split('"')[1]));
+			Assert.Equal(5, Count(output, "OnObjectiveCompletedEvent"));
+			Assert.Contains("RemoteSaveMapName: Image, InputField \"Five finds\"", output);
+			Assert.Equal("Five finds 3", published.GetProperty("Name").GetString() + " " + published.GetProperty("OwnerId").GetInt32());
+			Assert.Equal(saved, published.GetProperty("Data").GetString());
+			JsonElement map = Stored(saved).RootElement;
+			Assert.True(map.GetProperty("HasBeenUploadedToServer").GetBoolean());
+			Assert.Equal(5, map.GetProperty("ObjectsSavingList").EnumerateArray().Count(o => o.GetProperty("ObjectData")[0].GetProperty("IsObjective").GetBoolean()));
 		}
 	}
 }
