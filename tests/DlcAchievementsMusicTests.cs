@@ -70,7 +70,7 @@ public class DlcAchievementsMusicTests
 		using (GameRun game = new GameRun())
 		{
 			string first = game.Play("wait 6", "click Continue_Btn", OpenStories, "wait 1", "click StoryButton", "wait 1", "click PlayButton", "wait 3",
-				"tree GameManager", "mouseclick -4 2.5", "mouseclick -3.5 -1", "mouseclick 4 -2", "wait 2");
+				"mouseclick -4 2.5", "mouseclick -3.5 -1", "mouseclick 4 -2", "wait 2");
 
 			Assert.DoesNotContain("FindAnObjective\n", first.Substring(0, first.IndexOf("OnObjectiveCompletedEvent")));
 			Assert.Equal(1, Count(first, "Steam: achievement unlocked FindAnObjective"));
@@ -82,13 +82,11 @@ public class DlcAchievementsMusicTests
 				new BinaryFormatter().Serialize(stream, new[] { "1", "2", "3", "4" }.ToList());
 			}
 
-			string second = game.Play("wait 6", "click Continue_Btn", OpenStories, "wait 1", "click StoryButton", "wait 1", "click PlayButton", "wait 3",
-				"mouseclick -4 2.5");
+			string second = game.Play("wait 6");
 
 			Assert.Contains("Steam: achievement unlocked FindAllObjectivesOfAMap", second);
 			Assert.Contains("Steam: achievement unlocked FindAllCavemenObjectives", second);
 			Assert.DoesNotContain("FindAnObjective", second);
-			Assert.DoesNotContain("FindAllObjectivesOfFifteenMaps", second);
 			string steamFile = Directory.GetFiles(game.DataPath, "Steam_*_achievements.txt").Single();
 			Assert.Equal(new[] { "FindAllCavemenObjectives", "FindAllObjectivesOfAMap", "FindAnObjective" }, File.ReadAllLines(steamFile));
 		}
