@@ -20,5 +20,6 @@ public enum AchievementNames {
     CompleteTenOnlineMaps,
     CompleteTwentyFiveOnlineMaps,
     CompleteFiftyOnlineMaps,
-    FindAllVikingStoryObjectives
+    FindAllVikingStoryObjectives,
+    FindAllStoryObjectives
 }
