@@ -55,9 +55,34 @@ namespace UnityEngine
 		/// <summary>An action pressed for a frame: down (and held), then up on the next frame.</summary>
 		static void Press(string action)
 		{
+			Hold(action);
+			Release(action);
+		}
+
+		/// <summary>An action goes down and stays held until released; "ClickAndDrag" is mouse button 0 too, and clears the UI selection, as a click in the world does.</summary>
+		static void Hold(string action)
+		{
+			if (action == "ClickAndDrag")
+			{
+				if (EventSystem.current != null)
+				{
+					EventSystem.current.SetSelectedGameObject(null);
+				}
+				Input.MouseHeld = true;
+				Input.MouseDown = true;
+			}
 			_held.Add(action);
 			_down.Add(action);
 			Engine.Frame();
+		}
+
+		static void Release(string action)
+		{
+			if (action == "ClickAndDrag")
+			{
+				Input.MouseHeld = false;
+				Input.MouseUp = true;
+			}
 			_held.Remove(action);
 			_up.Add(action);
 			Engine.Frame();
@@ -90,6 +115,12 @@ namespace UnityEngine
 						break;
 					case "press":
 						Press(args[0]);
+						break;
+					case "hold":
+						Hold(args[0]);
+						break;
+					case "release":
+						Release(args[0]);
 						break;
 					case "mouse":
 						if (MoveMouse(Number(args[0]), Number(args[1])))
@@ -405,20 +436,7 @@ namespace UnityEngine
 			{
 				return;
 			}
-			if (EventSystem.current != null)
-			{
-				EventSystem.current.SetSelectedGameObject(null);
-			}
-			_held.Add("ClickAndDrag");
-			_down.Add("ClickAndDrag");
-			Input.MouseHeld = true;
-			Input.MouseDown = true;
-			Engine.Frame();
-			_held.Remove("ClickAndDrag");
-			_up.Add("ClickAndDrag");
-			Input.MouseHeld = false;
-			Input.MouseUp = true;
-			Engine.Frame();
+			Press("ClickAndDrag");
 		}
 
 		/// <summary>Fingers at screen points: new ones begin, the others move (or stand still); fingers not given are lifted.</summary>
