@@ -19,5 +19,7 @@ public enum AchievementNames {
     CompleteFiveOnlineMaps,
     CompleteTenOnlineMaps,
     CompleteTwentyFiveOnlineMaps,
-    CompleteFiftyOnlineMaps
+    CompleteFiftyOnlineMaps,
+    FindAllVikingStoryObjectives,
+    FindAllStoryObjectives
 }
