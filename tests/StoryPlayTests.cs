@@ -105,7 +105,7 @@ public class StoryPlayTests
 
 			Assert.Equal(1, Count(output, "ConfirmationText: TextMeshProUGUI \"Clear your progress on this map?\""));
 			Assert.Equal(2, Count(output, "Attempting to clear progress for StoneAgeValley"));
-			Assert.Matches("Map2: Image, Button \\(not interactable\\), MapInfoCollection\\s+Diorama\\s+Picture: Image\\s+Lock: Image\\s+Number: TextMeshProUGUI \"2\"", output);
+			Assert.Matches("Map2: Image, Button \\(not interactable\\), MapInfoCollection, ButtonClickOnHover\\s+Diorama\\s+Picture: Image\\s+Lock: Image\\s+Number: TextMeshProUGUI \"2\"", output);
 			Assert.Contains("ConfirmationText: TextMeshProUGUI \"Clear all your progress?\"", output);
 			Assert.Contains("Number: TextMeshProUGUI \"3\"", output);
 			Assert.False(File.Exists(game.DataFile("SaveFiles/Progress/StoneAgeValley.dat")));

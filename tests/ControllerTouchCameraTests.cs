@@ -1,0 +1,129 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// Issue 13: the gamepad (virtual cursor, menu actions), touch and the camera; the small UI components on their views.
+// The world is 12 units high on the 1080-pixel screen at the builder's zoom (6), so 90 pixels a unit; the cursor moves 12 pixels a frame at full stick.
+public class ControllerTouchCameraTests
+{
+	static int Count(string text, string part)
+	{
+		return text.Split(part).Length - 1;
+	}
+
+	[Fact]
+	public void TheVirtualCursorPlacesAnObjectFromTheBottomPanel()
+	{
+		using (GameRun game = new GameRun())
+		{
+			string output = game.Play(LevelEditorTests.NewMap.Concat(new[]
+			{
+				"controller joystick", "tree Dynamic",
+				"press MenuActivationBottom", "tree TopContent", "press MenuConfirm",
+				"axis Controller_MoveHorizontal 1", "wait 0.5", "axis Controller_MoveHorizontal 0",
+				"press ClickAndDrag", "press Deselect",
+				"controller mouse", "tree Dynamic", "mouseclick 0 0", "mouseclick 3.4 0"
+			}).ToArray());
+
+			Assert.Contains("ControllerCursor(Clone): Image, CursorComponent, Canvas\n", output);
+			Assert.Contains("Boulder [selected]: Image, Button, ListItem, ButtonHighlight", output);
+			Assert.Contains("ControllerCursor(Clone): Image (disabled), CursorComponent, Canvas\n", output);
+			// put down where the stick took the cursor (26 frames: 312 pixels right of the centre), not at the centre
+			Assert.Equal(new[] { "1", "ground", "1" }, LevelEditorTests.Hits(output));
+		}
+	}
+
+	[Fact]
+	public void MenuActionsLeadToTheMapPickedWithTheStickAndTheCursorFindsInIt()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Directory.CreateDirectory(game.DataFile("SaveFiles/Progress"));
+			using (FileStream stream = File.Create(game.DataFile("SaveFiles/Progress/StoneAgeValley.dat")))
+			{
+				new BinaryFormatter().Serialize(stream, new System.Collections.Generic.List<string> { "1", "2", "3" });
+			}
+
+			// the rock by the gate (-4.5, -2.5) breaks after some taps
+			string output = game.Play("wait 6", "controller joystick", "press MenuConfirm",
+				"press MenuDown", "press MenuDown", "tree LayoutGroup", "press MenuUp", "press MenuConfirm", "wait 1",
+				"press MenuConfirm", "wait 1", "tree Content/Map1", "tree MapSelectionWindow(Clone)/PlayButton",
+				"press MenuRight", "tree Content/Map2", "press ClickAndDrag", "wait 3",
+				"axis Controller_MoveHorizontal -1", "wait 0.66", "axis Controller_MoveHorizontal 0",
+				"axis Controller_MoveVertical -1", "wait 0.36", "axis Controller_MoveVertical 0",
+				"press ClickAndDrag", "wait 0.5", "press ClickAndDrag", "wait 0.5", "press ClickAndDrag", "wait 1");
+
+			Assert.Contains("EditorButton [selected]: Image, Button, ButtonHighlight", output);
+			Assert.Contains("Map1 [selected]: Image, Button, MapInfoCollection, ButtonClickOnHover", output);
+			Assert.Contains("PlayButton: Image, Button (not interactable)\n  Text: TextMeshProUGUI \"Play\", Localize\n  XBOX: Image\n", output);
+			Assert.Contains("Map2 [selected]: Image, Button, MapInfoCollection, ButtonClickOnHover", output);
+			Assert.Contains("Opened loading window with text: Loading Castle Courtyard", output);
+			Assert.Equal(1, Count(output, "OnObjectiveCompletedEvent"));
+		}
+	}
+
+	[Fact]
+	public void APinchDeselectsAndZoomsIn()
+	{
+		using (GameRun game = new GameRun())
+		{
+			// the boulder reaches 0.8 to each side; a click 0.12 further at zoom 6, 0.05 at zoom 2
+			string output = game.Play(LevelEditorTests.NewMap.Concat(new[]
+			{
+				"click Boulder", "mouseclick 0 0", "press Deselect", "mouseclick 0.9 0", "tree 1",
+				"touch 960 540 1260 540", "touch 960 540 1660 540", "untouch", "wait 1",
+				"tree 1", "mouseclick 0.9 0", "mouseclick 0.8 0"
+			}).ToArray());
+
+			Assert.Contains("2 fingers on touch, deselecting", output);
+			string[] boulder = LevelEditorTests.Trees(output, "1");
+			Assert.Contains("SelectionOutline", boulder[0]);
+			Assert.DoesNotContain("SelectionOutline", boulder[1]);
+			Assert.Equal(new[] { "1", "ground", "1" }, LevelEditorTests.Hits(output));
+		}
+	}
+
+	[Fact]
+	public void TheCameraActionsPanShiftDoublesTheSpeedAndTheFieldsEdgeStopsIt()
+	{
+		using (GameRun game = new GameRun())
+		{
+			// the gamepad's cursor stays at the screen's centre, so its clicks hit what the camera looks at:
+			// half a second of panning takes it to 2.4, with Shift 4.8 further; the edit field stops it at 18.5
+			string output = game.Play(LevelEditorTests.NewMap.Concat(new[]
+			{
+				"click Boulder", "mouseclick 2.4 0", "press Deselect", "click Boulder", "mouseclick 7.1 0", "press Deselect",
+				"controller joystick",
+				"axis CameraHorizontal 1", "wait 0.5", "axis CameraHorizontal 0", "press ClickAndDrag", "press Deselect",
+				"axis CameraHorizontal 0.05", "wait 1", "axis CameraHorizontal 0", "press ClickAndDrag", "press Deselect",
+				"hold LeftShift", "axis CameraHorizontal 1", "wait 0.5", "axis CameraHorizontal 0", "release LeftShift", "press ClickAndDrag", "press Deselect",
+				"axis CameraHorizontal 1", "wait 10", "axis CameraHorizontal 0",
+				"controller mouse", "click Boulder", "mouseclick 18.5 0", "press Deselect",
+				"controller joystick", "axis CameraHorizontal 1", "wait 5", "axis CameraHorizontal 0", "press ClickAndDrag"
+			}).ToArray());
+
+			Assert.Equal(new[] { "1", "1", "2", "3" }, LevelEditorTests.Hits(output));
+		}
+	}
+
+	[Fact]
+	public void KeyBindingsRefuseAControllerWhichGetsItsOwnPageAndMovesTheSoundSliders()
+	{
+		using (GameRun game = new GameRun())
+		{
+			string output = game.Play("wait 6", "click Continue_Btn", "click OptionsButton", "wait 1", "click KeybindingsButton",
+				"controller joystick", "wait 1", "tree Canvas/SafeArea", "press MenuConfirm",
+				"press Deselect", "press MenuDown", "press MenuDown", "press MenuDown", "press MenuConfirm", "wait 1",
+				"press MenuDown", "press MenuDown", "press MenuConfirm", "tree Canvas/SafeArea",
+				"press Deselect", "click SoundButton", "press MenuRight", "press MenuRight", "tree Sound");
+
+			Assert.Contains("ConfirmationText: TextMeshProUGUI \"Key bindings cannot be changed with a controller.\"", output);
+			Assert.Contains("KeybindingsButton: Button\n                  Text: TextMeshProUGUI \"Show controller bindings\"", output);
+			Assert.Contains("GeneralControllerWindow(Clone): GeneralControllerUIWindow\n    XboxPage\n", output);
+			Assert.Contains("MasterSoundSlider: Slider 52, ControllerMoveScrolBar", output);
+			Assert.Contains("AmbientSoundSlider: Slider 50, ControllerMoveScrolBar", output);
+		}
+	}
+}
