@@ -401,7 +401,7 @@ namespace UnityEngine
 		static void Choose(string rest)
 		{
 			int space = rest.LastIndexOf(' ');
-			int index = int.Parse(rest.Substring(space + 1), CultureInfo.InvariantCulture);
+			float value = float.Parse(rest.Substring(space + 1), CultureInfo.InvariantCulture);
 			string path = rest.Substring(0, Math.Max(space, 0));
 			GameObject target = Find(path);
 			if (target == null)
@@ -409,12 +409,24 @@ namespace UnityEngine
 				return;
 			}
 			Dropdown dropdown = target.GetComponent<Dropdown>();
-			if (dropdown == null || !dropdown.IsInteractable())
+			Slider slider = target.GetComponent<Slider>();
+			Selectable control = dropdown != null ? (Selectable)dropdown : slider;
+			if (control == null || !control.IsInteractable())
 			{
-				Console.WriteLine("No interactable Dropdown at " + path);
+				Console.WriteLine("No interactable Dropdown or Slider at " + path);
 				return;
 			}
-			Guard(() => dropdown.value = index);
+			Guard(() =>
+			{
+				if (dropdown != null)
+				{
+					dropdown.value = (int)value;
+				}
+				else
+				{
+					slider.value = value;
+				}
+			});
 			Engine.Frame();
 		}
 

@@ -364,6 +364,8 @@ namespace UnityEngine.UI
 		List<OptionData> m_Options = new List<OptionData>();
 		[SerializeField]
 		UnityEvent<int> m_OnValueChanged = new UnityEvent<int>();
+		[SerializeField]
+		Text m_CaptionText;
 
 		public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
 		public UnityEvent<int> onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
@@ -383,6 +385,7 @@ namespace UnityEngine.UI
 				return;
 			}
 			m_Value = Math.Max(0, Math.Min(input, m_Options.Count - 1));
+			RefreshShownValue();
 			if (sendCallback)
 			{
 				m_OnValueChanged.Invoke(m_Value);
@@ -392,12 +395,23 @@ namespace UnityEngine.UI
 		public void AddOptions(List<OptionData> options)
 		{
 			m_Options.AddRange(options);
+			RefreshShownValue();
 		}
 
 		public void ClearOptions()
 		{
 			m_Options.Clear();
 			m_Value = 0;
+			RefreshShownValue();
+		}
+
+		/// <summary>The caption shows the chosen option's text, as in Unity.</summary>
+		void RefreshShownValue()
+		{
+			if (m_CaptionText != null)
+			{
+				m_CaptionText.text = m_Value < m_Options.Count ? m_Options[m_Value].text : "";
+			}
 		}
 	}
 
