@@ -223,7 +223,7 @@ public class OnlineTests
 			Assert.Contains("ReportMapButton: Button, ButtonHighlight", output);
 			Assert.DoesNotContain("ChooseMap", output);
 			Assert.Contains("NameOfTheMap: TextMeshProUGUI \"Stone Circle\"", Trees(output, "Content")[0]);
-			Assert.Contains("Title: TextMeshProUGUI \"Report this map as inappropriate?\"", output);
+			Assert.Contains("ConfirmationText: TextMeshProUGUI \"Report this map as inappropriate?\"", output);
 			Assert.Contains("MainMenuWindow(Clone)", output);
 			Assert.Contains("\"ReportedBy\":[3]", server.Data());
 			Assert.Contains("\"Plays\":12", server.Data());
