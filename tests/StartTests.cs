@@ -8,10 +8,11 @@ public class StartTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			string first = game.Play("wait 6", "tree Canvas", "click Privacy_Btn", "click Continue_Btn", "tree Canvas");
+			string first = game.Play("wait 6", "tree", "click Privacy_Btn", "click Continue_Btn", "tree Canvas");
 
 			Assert.Contains("MainMenuWindow(Clone): MainMenuUIWindow", first);
 			Assert.Contains("StartGameButton", first);
+			Assert.Contains("2: UniqueIdentificationComponent, SelectedObject, ClickAndDrag, InteractableObject, CharacterMovebehaviour", first);
 			Assert.Contains("DataPrivacyConfirmationWindow(Clone)", first);
 			Assert.Contains("OpenURL: http://studio.example/privacy-policy/", first);
 			Assert.True(File.Exists(game.DataFile("SaveFiles/Settings/Cache.txt")));
