@@ -8,11 +8,6 @@ using Xunit;
 // The world is 12 units high on the 1080-pixel screen at the builder's zoom (6), so 90 pixels a unit; the cursor moves 12 pixels a frame at full stick.
 public class ControllerTouchCameraTests
 {
-	static int Count(string text, string part)
-	{
-		return text.Split(part).Length - 1;
-	}
-
 	[Fact]
 	public void TheVirtualCursorPlacesAnObjectFromTheBottomPanel()
 	{
@@ -60,7 +55,7 @@ public class ControllerTouchCameraTests
 			Assert.Contains("PlayButton: Image, Button (not interactable)\n  Text: TextMeshProUGUI \"Play\", Localize\n  XBOX: Image\n", output);
 			Assert.Contains("Map2 [selected]: Image, Button, MapInfoCollection, ButtonClickOnHover", output);
 			Assert.Contains("Opened loading window with text: Loading Castle Courtyard", output);
-			Assert.Equal(1, Count(output, "OnObjectiveCompletedEvent"));
+			Assert.Equal(1, GameRun.Count(output, "OnObjectiveCompletedEvent"));
 		}
 	}
 

@@ -14,11 +14,6 @@ public class DlcAchievementsMusicTests
 {
 	const string OpenStories = "click StartGameButton";
 
-	static int Count(string text, string part)
-	{
-		return text.Split(part).Length - 1;
-	}
-
 	[Fact]
 	public void ALockedDlcAsksToOpenItsStorePageAndStaysLockedAndItsPromoCardStaysHidden()
 	{
@@ -30,11 +25,11 @@ public class DlcAchievementsMusicTests
 
 			Assert.Contains("  StoryButton [selected]: Button, ButtonHighlight, DlcStoryButton\n    Unlocked\n  VikingStoryButton: Button, ButtonHighlight, DlcStoryButton\n    Locked\n  JapanPromoCard", first);
 			Assert.Contains("Text: TextMeshProUGUI \"This story comes with a DLC.\"", first);
-			Assert.Equal(1, Count(first, "ConfirmationWindow(Clone)"));
+			Assert.Equal(1, GameRun.Count(first, "ConfirmationWindow(Clone)"));
 			Assert.Contains("Title: TextMeshProUGUI \"Not owned\"", first);
 			Assert.Contains("ConfirmationText: TextMeshProUGUI \"This time period is a DLC. Open its store page?\"", first);
 			Assert.Contains("Steam overlay: store page of app 1000001\nVikingStoryButton: Button, ButtonHighlight, DlcStoryButton\n  Locked\n", first);
-			Assert.Equal(1, Count(first, "Steam overlay: store page of app 1000002"));
+			Assert.Equal(1, GameRun.Count(first, "Steam overlay: store page of app 1000002"));
 			Assert.DoesNotContain("MapSelectionWindow", first);
 
 			string second = game.Play("wait 6", OpenStories, "wait 1", "tree StorySelectionWindow(Clone)");
@@ -60,7 +55,7 @@ public class DlcAchievementsMusicTests
 			Assert.Contains("Steam overlay: store page of app 1000001\nTimeLineObject\n  Prehistory: Image, Button, ButtonHighlight, LevelBuilderTimelineSelectionButton\n", output);
 			Assert.Contains("  Viking: Image, Button, ButtonHighlight, LevelBuilderTimelineSelectionButton\n    Lock: Image\n", output);
 			Assert.Matches("TopContent: .*\n +Pyramid: Image, Button, ListItem", output);
-			Assert.Equal(1, Count(output, "ConfirmationWindow(Clone)"));
+			Assert.Equal(1, GameRun.Count(output, "ConfirmationWindow(Clone)"));
 		}
 	}
 
@@ -73,7 +68,7 @@ public class DlcAchievementsMusicTests
 				"mouseclick -4 2.5", "mouseclick -3.5 -1", "mouseclick 4 -2", "wait 2");
 
 			Assert.DoesNotContain("FindAnObjective\n", first.Substring(0, first.IndexOf("OnObjectiveCompletedEvent")));
-			Assert.Equal(1, Count(first, "Steam: achievement unlocked FindAnObjective"));
+			Assert.Equal(1, GameRun.Count(first, "Steam: achievement unlocked FindAnObjective"));
 			Assert.DoesNotContain("FindAllObjectivesOfAMap", first);
 
 			Directory.CreateDirectory(game.DataFile("SaveFiles/Progress"));

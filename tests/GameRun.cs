@@ -47,6 +47,12 @@ public sealed class GameRun : IDisposable
 		}
 	}
 
+	/// <summary>How often a text stands in the output.</summary>
+	public static int Count(string output, string part)
+	{
+		return output.Split(part).Length - 1;
+	}
+
 	public string DataFile(string path)
 	{
 		return Path.Combine(DataPath, path);

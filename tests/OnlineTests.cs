@@ -52,11 +52,6 @@ public class OnlineTests
 		}
 	}
 
-	static int Count(string text, string part)
-	{
-		return text.Split(part).Length - 1;
-	}
-
 	[Fact]
 	public void TheFirstSignInRegistersLaterOnesSignInAndAServerDownGivesTheConnectionError()
 	{
@@ -104,20 +99,20 @@ public class OnlineTests
 				"click PlayedLevelsButton", "wait 2", "tree Content");
 			string[] pages = Trees(output, "Content");
 
-			Assert.Equal(20, Count(pages[0], "NameOfTheMap"));
+			Assert.Equal(20, GameRun.Count(pages[0], "NameOfTheMap"));
 			Assert.StartsWith("  ExampleButton(Clone): Image, Button\n    NameOfTheMap: TextMeshProUGUI \"Map number 7\"\n    NameOfThePlayer: TextMeshProUGUI \"Bob\"", pages[0]);
 			Assert.Contains("ClearPercent: TextMeshProUGUI \"40%\"", pages[0]);
 			Assert.Contains("NextButton: Image, Button\n", output);
 			Assert.StartsWith("  ExampleButton(Clone): Image, Button\n    NameOfTheMap: TextMeshProUGUI \"Castle Hunt\"", pages[1]);
-			Assert.Equal(2, Count(pages[2], "NameOfTheMap"));
+			Assert.Equal(2, GameRun.Count(pages[2], "NameOfTheMap"));
 			Assert.True(pages[2].IndexOf("\"Map number 2\"") < pages[2].IndexOf("\"Map number 1\""));
-			Assert.Equal(12, Count(pages[3], "NameOfThePlayer: TextMeshProUGUI \"Bob\""));
-			Assert.Equal(12, Count(pages[3], "NameOfTheMap"));
-			Assert.Equal(1, Count(pages[4], "NameOfTheMap"));
+			Assert.Equal(12, GameRun.Count(pages[3], "NameOfThePlayer: TextMeshProUGUI \"Bob\""));
+			Assert.Equal(12, GameRun.Count(pages[3], "NameOfTheMap"));
+			Assert.Equal(1, GameRun.Count(pages[4], "NameOfTheMap"));
 			Assert.Contains("\"Castle Hunt\"", pages[4]);
-			Assert.Equal(0, Count(pages[5], "NameOfTheMap"));
+			Assert.Equal(0, GameRun.Count(pages[5], "NameOfTheMap"));
 			Assert.Contains("NoneWereFoundText: TextMeshProUGUI \"No maps were found.\"", output);
-			Assert.Equal(1, Count(pages[6], "NameOfTheMap"));
+			Assert.Equal(1, GameRun.Count(pages[6], "NameOfTheMap"));
 			Assert.Contains("\"Map number 4\"", pages[6]);
 			Assert.Contains("Played: TextMeshProUGUI \"Played\"", pages[6]);
 		}
@@ -137,14 +132,14 @@ public class OnlineTests
 				"click DeleteButton", "wait 1", "click Yes_Btn", "wait 5", "tree Content");
 			string[] lists = Trees(output, "Content");
 
-			Assert.Equal(2, Count(lists[0], "NameOfTheMap"));
+			Assert.Equal(2, GameRun.Count(lists[0], "NameOfTheMap"));
 			Assert.True(lists[0].IndexOf("Stone Circle") < lists[0].IndexOf("Old Harbour"));
 			Assert.DoesNotContain("Castle Hunt", lists[0]);
 			Assert.Contains("LevelName: TextMeshProUGUI \"Stone Circle\"\n  LikeLabel: TextMeshProUGUI \"Likes\", Localize\n  LikeText: TextMeshProUGUI \"2\"", output);
 			Assert.Contains("PlayedText: TextMeshProUGUI \"10\"", output);
 			Assert.Contains("ConfirmationText: TextMeshProUGUI \"Remove this map from the online maps?\"", output);
-			Assert.Equal(2, Count(lists[1], "NameOfTheMap"));
-			Assert.Equal(1, Count(lists[2], "NameOfTheMap"));
+			Assert.Equal(2, GameRun.Count(lists[1], "NameOfTheMap"));
+			Assert.Equal(1, GameRun.Count(lists[2], "NameOfTheMap"));
 			Assert.Contains("Old Harbour", lists[2]);
 			Assert.DoesNotContain("Stone Circle", server.Data());
 		}
@@ -174,11 +169,11 @@ public class OnlineTests
 				"click ExampleButton(Clone)", "click PlayButton", "wait 10", "tree MapNameText" }.Concat(FindEveryObjective).Append("tree ConfirmationWindow(Clone)").ToArray());
 			string list = Trees(offline, "Content")[0];
 
-			Assert.Equal(1, Count(list, "NameOfTheMap"));
+			Assert.Equal(1, GameRun.Count(list, "NameOfTheMap"));
 			Assert.Contains("\"Stone Circle\"", list);
 			Assert.Contains("AllMapsButton: Image, Button (not interactable)", offline);
 			Assert.Contains("MapNameText: TextMeshProUGUI \"Stone Circle\"", offline);
-			Assert.Equal(4, Count(offline, "OnObjectiveCompletedEvent"));
+			Assert.Equal(4, GameRun.Count(offline, "OnObjectiveCompletedEvent"));
 			Assert.Contains("ConfirmationText: TextMeshProUGUI \"You cannot vote while offline.\"", offline);
 		}
 	}
@@ -196,7 +191,7 @@ public class OnlineTests
 			JsonElement map = JsonDocument.Parse(server.Data()).RootElement.GetProperty("Maps")[0];
 
 			Assert.Contains("MapNameText: TextMeshProUGUI \"Stone Circle\"", output);
-			Assert.Equal(4, Count(output, "OnObjectiveCompletedEvent"));
+			Assert.Equal(4, GameRun.Count(output, "OnObjectiveCompletedEvent"));
 			Assert.Contains("Steam: achievement unlocked CompleteAnOnlineMap", output);
 			Assert.Contains("VotingWindow(Clone): VotingUIWindow\n  Title: TextMeshProUGUI \"Map cleared!\"", output);
 			Assert.Contains("Cleared: TextMeshProUGUI \"Cleared\"", Trees(output, "Content")[0]);
@@ -257,7 +252,7 @@ public class OnlineTests
 
 			Assert.Equal(new[] { "Find all objectives of your map before publishing it.", "This name is not allowed.", "This name is not allowed.", "This name is already taken.",
 				"Your map has been published.", "This map has been published already." }, dialogs.Select(line => line.Split('"')[1]));
-			Assert.Equal(5, Count(output, "OnObjectiveCompletedEvent"));
+			Assert.Equal(5, GameRun.Count(output, "OnObjectiveCompletedEvent"));
 			Assert.Contains("RemoteSaveMapName: Image, InputField \"Five finds\"", output);
 			Assert.Equal("Five finds 3", published.GetProperty("Name").GetString() + " " + published.GetProperty("OwnerId").GetInt32());
 			Assert.Equal(saved, published.GetProperty("Data").GetString());

@@ -11,11 +11,6 @@ public class StoryPlayTests
 
 	const string Thumbnails = "ObjectiveUI(Clone)/ScaleUIObject/BottomBar/Scroll View/Viewport/Content/";
 
-	static int Count(string text, string part)
-	{
-		return text.Split(part).Length - 1;
-	}
-
 	static List<string> Progress(GameRun game, string map)
 	{
 		using (FileStream stream = File.OpenRead(game.DataFile("SaveFiles/Progress/" + map + ".dat")))
@@ -51,7 +46,7 @@ public class StoryPlayTests
 			Assert.Contains("MapNameText: TextMeshProUGUI \"Stone Age Valley\"", play);
 			Assert.Contains("ObjectiveTooltipText: TextMeshProUGUI \"A knight keeps watch inside the castle.\"", play);
 			Assert.Contains("  Inside: SpriteRenderer", play);
-			Assert.Equal(4, Count(play, "OnObjectiveCompletedEvent"));
+			Assert.Equal(4, GameRun.Count(play, "OnObjectiveCompletedEvent"));
 			Assert.Contains("ConfirmationText: TextMeshProUGUI \"You found all objectives!\"", play);
 			Assert.Contains("Text: TextMeshProUGUI \"Stay\"", play);
 			Assert.Contains("Text: TextMeshProUGUI \"Next level\"", play);
@@ -83,7 +78,7 @@ public class StoryPlayTests
 			Assert.Contains("NextLevelButton: Image, Button (not interactable), ButtonHighlight", output);
 			Assert.Contains("LockInfo: TextMeshProUGUI \"2/3\"", output);
 			Assert.Contains("NextLevelButton: Image, Button, ButtonHighlight", output);
-			Assert.Equal(1, Count(output, "ConfirmationText: TextMeshProUGUI \"Continue to the next level?\""));
+			Assert.Equal(1, GameRun.Count(output, "ConfirmationText: TextMeshProUGUI \"Continue to the next level?\""));
 			Assert.True(output.IndexOf("Continue to the next level?") > output.IndexOf("\"3/3\""));
 			Assert.Contains("MapNameText: TextMeshProUGUI \"Castle Courtyard\"", output);
 			Assert.Equal(3, Progress(game, "StoneAgeValley").Count);
@@ -103,8 +98,8 @@ public class StoryPlayTests
 				"click ResetMapButton", "click Yes_Btn", "wait 0.5", "tree Canvas/FullScreen", "click ResetMapButton", "tree Canvas/SafeArea",
 				"click ClearProgressButton", "tree Canvas/SafeArea", "click Yes_Btn", "wait 0.5", "tree Canvas/FullScreen");
 
-			Assert.Equal(1, Count(output, "ConfirmationText: TextMeshProUGUI \"Clear your progress on this map?\""));
-			Assert.Equal(2, Count(output, "Attempting to clear progress for StoneAgeValley"));
+			Assert.Equal(1, GameRun.Count(output, "ConfirmationText: TextMeshProUGUI \"Clear your progress on this map?\""));
+			Assert.Equal(2, GameRun.Count(output, "Attempting to clear progress for StoneAgeValley"));
 			Assert.Matches("Map2: Image, Button \\(not interactable\\), MapInfoCollection, ButtonClickOnHover\\s+Diorama\\s+Picture: Image\\s+Lock: Image\\s+Number: TextMeshProUGUI \"2\"", output);
 			Assert.Contains("ConfirmationText: TextMeshProUGUI \"Clear all your progress?\"", output);
 			Assert.Contains("Number: TextMeshProUGUI \"3\"", output);
