@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Xunit;
+
+// The game and the engine stand-in keep their state in statics: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>Starts the game as the README does, on a data folder of its own, types console commands into it and returns what it printed.</summary>
 public sealed class GameRun : IDisposable
