@@ -24,7 +24,10 @@ public sealed class GameRun : IDisposable
 			UseShellExecute = false
 		};
 		start.Environment["GAME_DATA_PATH"] = DataPath;
-		start.Environment.Remove("http_proxy");
+		foreach (string proxy in new[] { "http_proxy", "HTTP_PROXY", "all_proxy", "ALL_PROXY" })
+		{
+			start.Environment.Remove(proxy);
+		}
 		foreach (KeyValuePair<string, string> setting in Settings)
 		{
 			start.Environment[setting.Key] = setting.Value;
