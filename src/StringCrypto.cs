@@ -13,15 +13,8 @@ public static class StringCrypto
 	{
 		using (Aes aes = Aes.Create())
 		{
-			aes.Mode = CipherMode.CBC;
-			aes.Padding = PaddingMode.PKCS7;
 			aes.Key = key;
-			aes.IV = iv;
-			using (ICryptoTransform encryptor = aes.CreateEncryptor())
-			{
-				byte[] plainBytes = Encoding.UTF8.GetBytes(plainText);
-				return Convert.ToBase64String(encryptor.TransformFinalBlock(plainBytes, 0, plainBytes.Length));
-			}
+			return Convert.ToBase64String(aes.EncryptCbc(Encoding.UTF8.GetBytes(plainText), iv));
 		}
 	}
 
@@ -30,15 +23,8 @@ public static class StringCrypto
 	{
 		using (Aes aes = Aes.Create())
 		{
-			aes.Mode = CipherMode.CBC;
-			aes.Padding = PaddingMode.PKCS7;
 			aes.Key = key;
-			aes.IV = iv;
-			using (ICryptoTransform decryptor = aes.CreateDecryptor())
-			{
-				byte[] cipherBytes = Convert.FromBase64String(cipherText);
-				return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(cipherBytes, 0, cipherBytes.Length));
-			}
+			return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(cipherText), iv));
 		}
 	}
 }
