@@ -365,7 +365,7 @@ namespace UnityEngine.UI
 		[SerializeField]
 		UnityEvent<int> m_OnValueChanged = new UnityEvent<int>();
 		[SerializeField]
-		Text m_CaptionText;
+		Text m_CaptionText = null;
 
 		public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
 		public UnityEvent<int> onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
