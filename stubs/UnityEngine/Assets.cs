@@ -368,7 +368,7 @@ namespace UnityEngine
 				{
 					foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Reverse())
 					{
-						if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && (field.Attributes & FieldAttributes.NotSerialized) == 0
+						if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute))
 							&& IsSerializable(field.FieldType) && found.All(f => f.Name != field.Name))
 						{
 							found.Add(field);
@@ -392,7 +392,7 @@ namespace UnityEngine
 				return IsSerializable(type.GetGenericArguments()[0]);
 			}
 			return type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type) || typeof(UnityEventBase).IsAssignableFrom(type)
-				|| ((type.Attributes & TypeAttributes.Serializable) != 0 || type.Namespace == "UnityEngine") && !type.IsAbstract && !typeof(Delegate).IsAssignableFrom(type)
+				|| (type.IsDefined(typeof(SerializableAttribute), false) || type.Namespace == "UnityEngine") && !type.IsAbstract && !typeof(Delegate).IsAssignableFrom(type)
 				&& (type.Namespace == null || !type.Namespace.StartsWith("System"));
 		}
 
