@@ -17,14 +17,4 @@ public static class StringCrypto
 			return Convert.ToBase64String(aes.EncryptCbc(Encoding.UTF8.GetBytes(plainText), iv));
 		}
 	}
-
-	/// <summary>Decrypts a Base64 cipher made by EncryptString with the same key and IV.</summary>
-	public static string DecryptString(string cipherText, byte[] key, byte[] iv)
-	{
-		using (Aes aes = Aes.Create())
-		{
-			aes.Key = key;
-			return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(cipherText), iv));
-		}
-	}
 }

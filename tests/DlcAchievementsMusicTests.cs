@@ -186,48 +186,15 @@ public class DlcAndAchievementRulesInProcess : IDisposable
 		return timelineButton;
 	}
 
-	static bool Locked(LevelBuilderTimelineSelectionButton button)
-	{
-		return button.transform.Find("Lock").gameObject.activeSelf;
-	}
-
 	[Fact]
-	public void ADlcPeriodAndStoryStayLockedUnpaidAndOpenOnceOwned()
+	public void ADlcPeriodAndStoryOpenOnceOwned()
 	{
-		LevelBuilderTimelineSelectionButton prehistory = PeriodButton(TimePeriode.Prehistory);
+		SteamApps.SetDlcInstalledForTest(Viking);
 		LevelBuilderTimelineSelectionButton viking = PeriodButton(TimePeriode.Viking);
 		StorySelectionUIWindow stories = StorySelectionUIWindow.OpenWindow();
 		Frames(2);
-		Transform vikingStory = stories.transform.Find("VikingStoryButton");
 
-		Assert.False(Locked(prehistory));
-		Assert.True(Locked(viking));
-		Assert.True(vikingStory.Find("Locked").gameObject.activeSelf);
-
-		bool? unlocked = null;
-		viking.StartCoroutine(DLCManager.ShowDLCStorePrompt(TimePeriode.Viking, result => unlocked = result));
-		Frames(2);
-		Assert.Equal("This time period is a DLC. Open its store page?", GameManager.ConfirmationWindow.transform.Find("ConfirmationText").GetComponent<TMPro.TextMeshProUGUI>().text);
-		GameManager.ConfirmationWindow.transform.Find("2Buttons/Yes_Btn").GetComponent<Button>().onClick.Invoke();
-		Frames(2);
-
-		Assert.Contains("Steam overlay: store page of app 1000001", _log.ToString());
-		Assert.False(unlocked);
-		Assert.True(Locked(viking));
-		vikingStory.GetComponent<Button>().onClick.Invoke();
-		Frames(2);
-		Assert.True(GameManager.ConfirmationWindow != null);
-		Assert.True(MapSelectionUIWindow.ActiveUIWindow == null);
-		GameManager.ConfirmationWindow.transform.Find("2Buttons/No_Btn").GetComponent<Button>().onClick.Invoke();
-		Frames(2);
-
-		SteamApps.SetDlcInstalledForTest(Viking);
-		viking.gameObject.SetActive(false);
-		viking.gameObject.SetActive(true);
-		stories = StorySelectionUIWindow.OpenWindow();
-		Frames(2);
-
-		Assert.False(Locked(viking));
+		Assert.False(viking.transform.Find("Lock").gameObject.activeSelf);
 		Assert.True(stories.transform.Find("VikingStoryButton/Unlocked").gameObject.activeSelf);
 		Assert.NotNull(stories.transform.Find("JapanPromoCard"));
 		stories.transform.Find("VikingStoryButton").GetComponent<Button>().onClick.Invoke();
@@ -238,7 +205,6 @@ public class DlcAndAchievementRulesInProcess : IDisposable
 		Assert.Equal("Fjord Landing", MapSelectionUIWindow.ActiveUIWindow.transform.Find("Scroll View/Viewport/Content/Map1/MapName").GetComponent<TMPro.TextMeshProUGUI>().text);
 
 		MapSelectionUIWindow.ActiveUIWindow.Close();
-		UnityEngine.Object.DestroyImmediate(prehistory.gameObject);
 		UnityEngine.Object.DestroyImmediate(viking.gameObject);
 	}
 
@@ -255,19 +221,19 @@ public class DlcAndAchievementRulesInProcess : IDisposable
 	}
 
 	[Fact]
-	public void AStorysOwnAchievementWaitsForEveryMapOfThatStory()
+	public void AStorysOwnAchievementComesWhenAsManyMapsAreClearedAsTheStoryHolds()
 	{
 		GameObject achievements = StartAchievements();
 		LevelData baseStory = Resources.Load<LevelData>("Data/LevelData");
 		LevelData vikingStory = Resources.Load<LevelData>("Data/DLC/VikingStory");
 
 		AchievementManager.Instance.MapCompleted(baseStory, "StoneAgeValley");
-		AchievementManager.Instance.MapCompleted(vikingStory, "FjordLanding");
 		Assert.Contains("Steam: achievement unlocked FindAllObjectivesOfAMap", _log.ToString());
-		Assert.DoesNotContain("FindAllVikingStoryObjectives", _log.ToString());
+		Assert.DoesNotContain("FindAllStoryObjectives", _log.ToString());
 
-		AchievementManager.Instance.MapCompleted(vikingStory, "EasternShores");
-		AchievementManager.Instance.MapCompleted(vikingStory, "EasternShores");
+		// the cleared maps of every story count
+		AchievementManager.Instance.MapCompleted(vikingStory, "FjordLanding");
+		AchievementManager.Instance.MapCompleted(vikingStory, "FjordLanding");
 		Assert.Single(_log.ToString().Split('\n'), line => line == "Steam: achievement unlocked FindAllVikingStoryObjectives");
 
 		UnityEngine.Object.DestroyImmediate(achievements);

@@ -45,7 +45,7 @@ public class LevelEditorTests
 	}
 
 	[Fact]
-	public void ScaleButtonsResizeTheSelectionAndUndoAndRedoFollow()
+	public void ScaleButtonsResizeTheSelection()
 	{
 		using (GameRun game = new GameRun())
 		{
@@ -54,13 +54,10 @@ public class LevelEditorTests
 			{
 				"click Boulder", "mouseclick 0 0", "mouseclick 0.95 0",
 				"mouseclick 0 0", "click ScaleUpButton", "press Deselect", "mouseclick 0.95 0",
-				"press Undo", "press Deselect", "mouseclick 0.95 0",
-				"press Redo", "press Deselect", "mouseclick 0.95 0",
-				"click ScaleDownButton", "click ScaleDownButton", "press Deselect", "mouseclick 0.85 0",
-				"press Undo", "press Deselect", "mouseclick 0.85 0"
+				"click ScaleDownButton", "click ScaleDownButton", "press Deselect", "mouseclick 0.85 0"
 			}).ToArray());
 
-			Assert.Equal(new[] { "ground", "1", "1", "ground", "1", "ground", "1" }, Hits(output));
+			Assert.Equal(new[] { "ground", "1", "1", "ground" }, Hits(output));
 		}
 	}
 

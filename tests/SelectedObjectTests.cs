@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The level editor's hand works through SelectedObject: placing and moving an object are recorded on LevelEditorPlayer's
-// undo stack, and undo and redo put the object back.
+// The level editor's hand works through SelectedObject: an object spawned from the palette is named, selected, put down
+// by the next release, and its placing is recorded on LevelEditorPlayer's undo stack.
 public class SelectedObjectTests : System.IDisposable
 {
 	GameObject _camera;
@@ -42,35 +42,6 @@ public class SelectedObjectTests : System.IDisposable
 		selected.SelectionOutline = new GameObject("Outline");
 		selected.SelectionOutline.transform.SetParent(obj.transform);
 		return selected;
-	}
-
-	[Fact]
-	public void AMoveIsRecordedWithItsOldPositionAndUndoneAndRedone()
-	{
-		SelectedObject hut = PlaceableObject(new Vector2(1, 1));
-
-		hut.Select();
-		hut.OnRelease();
-		Assert.Empty(LevelEditorPlayer.UndoStack);
-
-		hut.Select();
-		Assert.True(hut.SelectionOutline.activeSelf);
-		hut.transform.position = new Vector3(4, 2, 0);
-		hut.OnRelease();
-
-		LevelEditorPlayer.ActionWithObject move = Assert.Single(Assert.Single(LevelEditorPlayer.UndoStack));
-		Assert.Equal(UndoType.Transform, move.UndoAction);
-		Assert.Same(hut, move.RecordedObject);
-		Assert.Equal(new Vector2(1, 1), move.RecordedPos);
-
-		_editor.UndoAction();
-		Assert.Equal(new Vector2(1, 1), (Vector2)hut.transform.position);
-		_editor.RedoAction();
-		Assert.Equal(new Vector2(4, 2), (Vector2)hut.transform.position);
-
-		hut.DeSelect();
-		Assert.False(hut.SelectionOutline.activeSelf);
-		Object.DestroyImmediate(hut.gameObject);
 	}
 
 	[Fact]

@@ -21,7 +21,6 @@ public class StringCryptoTests
 			byte[] decrypted = aes.DecryptCbc(Convert.FromBase64String(cipher), ServerConnectionData.IVBytes, PaddingMode.PKCS7);
 			Assert.Equal(plain, Encoding.UTF8.GetString(decrypted));
 		}
-		Assert.Equal(plain, StringCrypto.DecryptString(cipher, key, ServerConnectionData.IVBytes));
 		Assert.Equal(16, ServerConnectionData.IVBytes.Length);
 	}
 }

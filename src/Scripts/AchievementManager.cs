@@ -276,7 +276,7 @@ public class AchievementManager : MonoBehaviour {
         if(mapsCompleted >= 5) AchievementManager.CompleteAchievement(AchievementNames.FindAllObjectivesOfFiveMaps);
         if(mapsCompleted >= 10) AchievementManager.CompleteAchievement(AchievementNames.FindAllObjectivesOfTenMaps);
         if(mapsCompleted >= 15) AchievementManager.CompleteAchievement(AchievementNames.FindAllObjectivesOfFifteenMaps);
-        if(levelData.LevelCollection.TrueForAll(map => AchievementsInfo.CompletedMapNames.Exists(maps => maps.MapNames.Contains(map.DisplayName)))) AchievementManager.CompleteAchievement(levelData.CompletedLevelDataAchievement);
+        if(mapsCompleted >= levelData.LevelCollection.Count) AchievementManager.CompleteAchievement(levelData.CompletedLevelDataAchievement);
     }
 
     private static void UnlockAchievementForObjectivesFound(int objectivesFound) {

@@ -1,6 +1,6 @@
 // Stand-in for the game's web server (the HiddenPHPFiles/*.php endpoints of brilerio.example and game-server.example).
 // It listens on a loopback port; the game reaches it through the standard http_proxy setting. Each request's "data"
-// field is decrypted with the game's own StringCrypto and ServerConnectionData, and each reply is computed from what
+// field is decrypted with the key and the game's own ServerConnectionData IV, and each reply is computed from what
 // the server holds: users, maps, likes, dislikes, plays, clears, completions and reports (kept in a JSON file).
 using System;
 using System.Collections.Generic;
@@ -83,6 +83,16 @@ public static class Program
 		}
 	}
 
+	/// <summary>The request's data as StringCrypto.EncryptString made it: AES-256 in CBC mode, Base64.</summary>
+	static string Decrypt(string cipherText)
+	{
+		using (Aes aes = Aes.Create())
+		{
+			aes.Key = _key;
+			return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(cipherText), ServerConnectionData.IVBytes));
+		}
+	}
+
 	static string Answer(HttpListenerRequest request)
 	{
 		string endpoint = Path.GetFileName(request.Url.AbsolutePath);
@@ -96,7 +106,7 @@ public static class Program
 			form = reader.ReadToEnd();
 		}
 		var fields = HttpUtility.ParseQueryString(form);
-		string plain = StringCrypto.DecryptString(fields["data"], _key, ServerConnectionData.IVBytes);
+		string plain = Decrypt(fields["data"]);
 		string[] data = plain.Substring(1, plain.Length - 2).Split(new[] { "}{" }, StringSplitOptions.None);
 		if (data.Length < 4 || !data.Take(3).SequenceEqual(_sharedSecret) || data[data.Length - 1] != DatabaseVersion)
 		{

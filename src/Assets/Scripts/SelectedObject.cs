@@ -147,7 +147,7 @@ public class SelectedObject : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts the object at a position and scale (the undo and redo of a move or a resize)
+    /// Puts the object at a position and scale (the undo and redo of a move)
     /// </summary>
     public void SetCorrect(Vector2 position, Vector3 scale)
     {
@@ -172,11 +172,10 @@ public class SelectedObject : MonoBehaviour
     }
 
     /// <summary>
-    /// Grows the object by a step (a click of the builder's scale button) and goes on growing until ScaleUpDone; undo puts its size back
+    /// Grows the object by a step (a click of the builder's scale button) and goes on growing until ScaleUpDone
     /// </summary>
     public void ScaleUp()
     {
-        RecordUndoAction(UndoType.Transform);
         Resize(SCALE_STEP);
         _scaleDirection = 1;
     }
@@ -187,11 +186,10 @@ public class SelectedObject : MonoBehaviour
     }
 
     /// <summary>
-    /// Shrinks the object by a step and goes on shrinking until ScaleDownDone; undo puts its size back
+    /// Shrinks the object by a step and goes on shrinking until ScaleDownDone
     /// </summary>
     public void ScaleDown()
     {
-        RecordUndoAction(UndoType.Transform);
         Resize(-SCALE_STEP);
         _scaleDirection = -1;
     }

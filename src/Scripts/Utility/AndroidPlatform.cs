@@ -1,6 +1,3 @@
 /// <summary>The Android store the game was installed from (see GameManager's package names).</summary>
 public enum AndroidPlatform {
-    Google,
-    Amazon,
-    Huawei
 }

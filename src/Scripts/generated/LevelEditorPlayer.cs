@@ -643,7 +643,6 @@ public class LevelEditorPlayer : MonoBehaviour
         {
             RecordedObject = selectedObject,
             RecordedPos = selectedObject.CurrentPos,
-            RecordedScale = selectedObject.transform.localScale,
             UndoAction = undoType
         });
     }
@@ -1182,7 +1181,6 @@ public class LevelEditorPlayer : MonoBehaviour
     {
         public SelectedObject RecordedObject;
         public Vector2 RecordedPos;
-        public Vector3 RecordedScale;
         public UndoType UndoAction;
 
         public ActionWithObject RevertActionOnObject()
@@ -1195,13 +1193,12 @@ public class LevelEditorPlayer : MonoBehaviour
             ActionWithObject revertedAction = new ActionWithObject
             {
                 RecordedObject = RecordedObject,
-                RecordedPos = RecordedObject.transform.position,
-                RecordedScale = RecordedObject.transform.localScale
+                RecordedPos = RecordedObject.transform.position
             };
             switch (UndoAction)
             {
                 case UndoType.Transform:
-                    RecordedObject.SetCorrect(RecordedPos, RecordedScale);
+                    RecordedObject.SetCorrect(RecordedPos, RecordedObject.transform.localScale);
                     revertedAction.UndoAction = UndoType.Transform;
                     break;
                 case UndoType.Delete:

@@ -347,7 +347,7 @@ public class SaveUIWindow : UIWindow
             foreach (string file in StaticFunctions.GetAllFilesAtLocation(_fileLocation))
             {
                 string fileName = file.Replace(_fileLocation, "");
-                fileName = fileName.Substring(1);
+                fileName = fileName.Replace("/", "");
 
                 if (fileName.Contains(".meta") || fileName.Contains(".dat"))
                 {
