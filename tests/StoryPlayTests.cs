@@ -103,6 +103,8 @@ public class StoryPlayTests
 			Assert.Matches("Map2: Image, Button \\(not interactable\\), MapInfoCollection, ButtonClickOnHover\\s+Diorama\\s+Picture: Image\\s+Lock: Image\\s+Number: TextMeshProUGUI \"2\"", output);
 			Assert.Contains("ConfirmationText: TextMeshProUGUI \"Clear all your progress?\"", output);
 			Assert.Contains("Number: TextMeshProUGUI \"3\"", output);
+			// the map selection opened again points at its selected map
+			Assert.Contains("\n    Pointy: Image\n", output.Substring(output.LastIndexOf("FullScreen\n")));
 			Assert.False(File.Exists(game.DataFile("SaveFiles/Progress/StoneAgeValley.dat")));
 			Assert.False(File.Exists(game.DataFile("SaveFiles/Progress/CastleCourtyard.dat")));
 		}

@@ -362,20 +362,23 @@ namespace UnityEngine
 				return;
 			}
 			PointerTarget = target;
-			Hover(target);
-			PointerEventData eventData = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerEnter = target };
-			EventSystem system = EventSystem.current;
-			if (system != null && ExecuteEvents.GetEventHandler<ISelectHandler>(target) != system.currentSelectedGameObject)
+			Engine.Frame(() =>
 			{
-				system.SetSelectedGameObject(null);
-			}
-			GameObject clicked = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
-			GameObject pressed = ExecuteEvents.ExecuteHierarchy(target, eventData, ExecuteEvents.pointerDownHandler) ?? clicked;
-			ExecuteEvents.Execute(pressed, eventData, ExecuteEvents.pointerUpHandler);
-			if (clicked != null && ExecuteEvents.GetEventHandler<IPointerClickHandler>(target) == clicked)
-			{
-				ExecuteEvents.Execute(clicked, eventData, ExecuteEvents.pointerClickHandler);
-			}
+				Hover(target);
+				PointerEventData eventData = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerEnter = target };
+				EventSystem system = EventSystem.current;
+				if (system != null && ExecuteEvents.GetEventHandler<ISelectHandler>(target) != system.currentSelectedGameObject)
+				{
+					system.SetSelectedGameObject(null);
+				}
+				GameObject clicked = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+				GameObject pressed = ExecuteEvents.ExecuteHierarchy(target, eventData, ExecuteEvents.pointerDownHandler) ?? clicked;
+				ExecuteEvents.Execute(pressed, eventData, ExecuteEvents.pointerUpHandler);
+				if (clicked != null && ExecuteEvents.GetEventHandler<IPointerClickHandler>(target) == clicked)
+				{
+					ExecuteEvents.Execute(clicked, eventData, ExecuteEvents.pointerClickHandler);
+				}
+			});
 			Engine.Frame();
 		}
 
@@ -394,7 +397,7 @@ namespace UnityEngine
 				Console.WriteLine("No interactable InputField at " + path);
 				return;
 			}
-			Guard(() => field.text = text);
+			Engine.Frame(() => Guard(() => field.text = text));
 			Engine.Frame();
 		}
 
@@ -416,7 +419,7 @@ namespace UnityEngine
 				Console.WriteLine("No interactable Dropdown or Slider at " + path);
 				return;
 			}
-			Guard(() =>
+			Engine.Frame(() => Guard(() =>
 			{
 				if (dropdown != null)
 				{
@@ -426,7 +429,7 @@ namespace UnityEngine
 				{
 					slider.value = value;
 				}
-			});
+			}));
 			Engine.Frame();
 		}
 

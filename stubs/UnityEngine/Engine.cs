@@ -54,20 +54,24 @@ namespace UnityEngine
 			}
 		}
 
-		public static void Frame()
+		/// <summary>One frame; the console's input (a click, a text, a choice) runs in its update, as Unity's event system does.</summary>
+		public static void Frame(Action input = null)
 		{
 			FrameCount++;
 			Time.Advance(FrameTime);
 			Networking.UnityWebRequest.FinishPending();
 			ConsoleInput.BeginFrame();
-			foreach (MonoBehaviour behaviour in _behaviours.ToArray())
+			// what a Start creates starts in the same pass, before any Update
+			for (int i = 0; i < _behaviours.Count; i++)
 			{
+				MonoBehaviour behaviour = _behaviours[i];
 				if (!behaviour.Started && behaviour.isActiveAndEnabled)
 				{
 					behaviour.Started = true;
 					Send(behaviour, "Start");
 				}
 			}
+			input?.Invoke();
 			Send("Update");
 			RunCoroutines(false);
 			Send("LateUpdate");

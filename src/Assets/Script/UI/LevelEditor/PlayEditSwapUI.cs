@@ -48,7 +48,7 @@ public class PlayEditSwapUI : MonoBehaviour
 
     private void Start()
     {
-        _button = GetComponentInChildren<Button>(true);
+        _button = GetComponentInChildren<Button>();
         LevelBuilderUIWindow.AddTooltipToButton(_button.gameObject, "EDIT", true, false, "InGame", false);
         _button.onClick.AddListener(OnButtonPressed);
         _button.onClick.AddListener(GameManager.Instance.PlayButtonClickSound);
