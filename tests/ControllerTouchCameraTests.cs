@@ -112,13 +112,59 @@ public class ControllerTouchCameraTests
 				"controller joystick", "wait 1", "tree Canvas/SafeArea", "press MenuConfirm",
 				"press Deselect", "press MenuDown", "press MenuDown", "press MenuDown", "press MenuConfirm", "wait 1",
 				"press MenuDown", "press MenuDown", "press MenuConfirm", "tree Canvas/SafeArea",
-				"press Deselect", "click SoundButton", "press MenuRight", "press MenuRight", "tree Sound");
+				"press Deselect", "click SoundButton", "press MenuRight", "press MenuRight", "tree Sound",
+				"press MenuDown", "wait 0.3", "press MenuDown", "wait 0.3", "press MenuDown", "wait 0.3", "press MenuDown", "wait 0.3", "press MenuDown", "tree Sound");
 
 			Assert.Contains("ConfirmationText: TextMeshProUGUI \"Key bindings cannot be changed with a controller.\"", output);
 			Assert.Contains("KeybindingsButton: Button\n                  Text: TextMeshProUGUI \"Show controller bindings\"", output);
 			Assert.Contains("GeneralControllerWindow(Clone): GeneralControllerUIWindow\n    XboxPage\n", output);
 			Assert.Contains("MasterSoundSlider: Slider 52, ControllerMoveScrolBar", output);
 			Assert.Contains("AmbientSoundSlider: Slider 50, ControllerMoveScrolBar", output);
+			Assert.Contains("MusicSlider [selected]: Slider 35, ControllerMoveScrolBar", output);
+		}
+	}
+
+	[Fact]
+	public void TheStickReachesTheStoriesThePromoCardTheEditorMenuAndTheBuildersPauseMenu()
+	{
+		using (GameRun game = new GameRun())
+		{
+			// the game's navigation waits 0.2 s after each step
+			string output = game.Play("wait 6", "controller joystick", "press MenuConfirm", "press MenuDown", "press MenuConfirm", "wait 1",
+				"axis MenuHorizontal 1", "axis MenuHorizontal 0", "tree VikingStoryButton", "wait 0.3", "press MenuRight", "tree PurchaseDLCButton",
+				"wait 0.3", "press MenuUp", "tree HidePromoCardButton", "wait 0.3", "press MenuLeft", "wait 0.3", "press MenuDown", "tree StorySelectionWindow(Clone)/BackButton",
+				"wait 0.3", "press MenuUp", "press MenuConfirm", "wait 1", "press MenuConfirm", "wait 1", "tree VikingStoryButton",
+				"press MenuDown", "wait 0.3", "press MenuDown", "press MenuConfirm", "wait 1", "press MenuDown", "press MenuConfirm", "wait 1",
+				"axis MenuVertical -1", "axis MenuVertical 0", "tree LoadButton", "wait 0.3", "press MenuDown", "tree LayoutGroup/BackButton",
+				"wait 0.3", "press MenuUp", "wait 0.3", "press MenuUp", "press MenuConfirm", "wait 3", "press MenuConfirm", "wait 1", "press OpenPauseMenu", "wait 1",
+				"press MenuDown", "wait 0.3", "press MenuDown", "wait 0.3", "press MenuDown", "wait 0.3", "press MenuDown", "wait 0.3", "press MenuDown", "tree LoadGameButton");
+
+			Assert.Contains("VikingStoryButton [selected]: Button, ButtonHighlight, DlcStoryButton", output);
+			Assert.Contains("PurchaseDLCButton [selected]: Button", output);
+			Assert.Contains("HidePromoCardButton [selected]: Button", output);
+			Assert.Contains("BackButton [selected]: Button\n", output);
+			Assert.Contains("Steam overlay: store page of app 1000001\nVikingStoryButton: Button, ButtonHighlight, DlcStoryButton\n  Locked\n", output);
+			Assert.Contains("LoadButton [selected]: Button, ButtonHighlight", output);
+			Assert.Contains("BackButton [selected]: Button, ButtonHighlight", output);
+			Assert.Contains("LoadGameButton [selected]: Button", output);
+		}
+	}
+
+	[Fact]
+	public void InAMapStartedWithTheGamepadThePauseMenuIsWalkedAndAFingerPansTheCamera()
+	{
+		using (GameRun game = new GameRun())
+		{
+			// a drag of (360, -225) pixels takes the camera from the middle to the mammoth (-4, 2.5), where the gamepad's cursor clicks
+			string output = game.Play("wait 6", "controller joystick", "press MenuConfirm", "press MenuDown", "press MenuConfirm", "wait 1",
+				"press MenuConfirm", "wait 1", "press ClickAndDrag", "wait 3",
+				"press OpenPauseMenu", "wait 1", "press MenuDown", "wait 0.3", "press MenuDown", "wait 0.3", "press MenuDown", "tree ChooseMap",
+				"wait 0.3", "press MenuUp", "wait 0.3", "press MenuUp", "wait 0.3", "press MenuUp", "press MenuConfirm", "wait 1",
+				"controller mouse", "touch 960 540", "touch 1000 515", "touch 1360 290", "untouch", "wait 1",
+				"controller joystick", "press ClickAndDrag", "wait 2");
+
+			Assert.Contains("ChooseMap [selected]: Button, ButtonHighlight", output);
+			Assert.Equal(1, GameRun.Count(output, "OnObjectiveCompletedEvent"));
 		}
 	}
 }

@@ -458,7 +458,7 @@ namespace UnityEngine
 			Press("ClickAndDrag");
 		}
 
-		/// <summary>Fingers at screen points: new ones begin, the others move (or stand still); fingers not given are lifted.</summary>
+		/// <summary>Fingers at screen points: new ones begin (off the UI), the others move (or stand still); fingers not given are lifted.</summary>
 		static void PutTouches(string[] args)
 		{
 			if (args.Length != 2 && args.Length != 4)
@@ -481,6 +481,11 @@ namespace UnityEngine
 				}
 				else
 				{
+					// a finger going down on the field clears the UI selection, as Unity's input module does for a press
+					if (EventSystem.current != null)
+					{
+						EventSystem.current.SetSelectedGameObject(null);
+					}
 					Input.Touches.Add(new Touch { position = position, phase = TouchPhase.Began });
 				}
 			}
