@@ -175,17 +175,22 @@ namespace UnityEngine
 			return float.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>Runs game code for a command; what it throws is logged and the command goes on.</summary>
-		static void Guard(Action action)
+		/// <summary>Runs game code for a command in a frame's update, as Unity's event system does (what it throws is logged
+		/// and the frame goes on), then a frame.</summary>
+		static void InFrame(Action action)
 		{
-			try
+			Engine.Frame(() =>
 			{
-				action();
-			}
-			catch (Exception e)
-			{
-				Debug.LogException(e);
-			}
+				try
+				{
+					action();
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			});
+			Engine.Frame();
 		}
 
 		/// <summary>The active object with this path from a root, else the first (in tree order) whose path ends with "/path".</summary>
@@ -362,7 +367,7 @@ namespace UnityEngine
 				return;
 			}
 			PointerTarget = target;
-			Engine.Frame(() =>
+			InFrame(() =>
 			{
 				Hover(target);
 				PointerEventData eventData = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerEnter = target };
@@ -379,7 +384,6 @@ namespace UnityEngine
 					ExecuteEvents.Execute(clicked, eventData, ExecuteEvents.pointerClickHandler);
 				}
 			});
-			Engine.Frame();
 		}
 
 		static void TypeText(string rest)
@@ -397,8 +401,7 @@ namespace UnityEngine
 				Console.WriteLine("No interactable InputField at " + path);
 				return;
 			}
-			Engine.Frame(() => Guard(() => field.text = text));
-			Engine.Frame();
+			InFrame(() => field.text = text);
 		}
 
 		static void Choose(string rest)
@@ -419,7 +422,7 @@ namespace UnityEngine
 				Console.WriteLine("No interactable Dropdown or Slider at " + path);
 				return;
 			}
-			Engine.Frame(() => Guard(() =>
+			InFrame(() =>
 			{
 				if (dropdown != null)
 				{
@@ -429,8 +432,7 @@ namespace UnityEngine
 				{
 					slider.value = value;
 				}
-			}));
-			Engine.Frame();
+			});
 		}
 
 		/// <summary>The pointer to a world point, off the UI; false without a main camera.</summary>
