@@ -117,12 +117,16 @@ namespace UnityEngine.UI
 		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
-		/// <summary>Turning it off drops the selection from it, as in Unity.</summary>
+		/// <summary>Turning it off drops the selection from it, as in Unity: only when the value changes.</summary>
 		public bool interactable
 		{
 			get { return m_Interactable; }
 			set
 			{
+				if (m_Interactable == value)
+				{
+					return;
+				}
 				m_Interactable = value;
 				if (!value && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
 				{
@@ -338,7 +342,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Dropdown : Selectable
+	public class Dropdown : Selectable, ISubmitHandler
 	{
 		[Serializable]
 		public class OptionData
@@ -366,6 +370,7 @@ namespace UnityEngine.UI
 		UnityEvent<int> m_OnValueChanged = new UnityEvent<int>();
 		[SerializeField]
 		Text m_CaptionText = null;
+		GameObject m_List;
 
 		public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
 		public UnityEvent<int> onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
@@ -403,6 +408,55 @@ namespace UnityEngine.UI
 			m_Options.Clear();
 			m_Value = 0;
 			RefreshShownValue();
+		}
+
+		/// <summary>Submit shows the list of options, as in Unity.</summary>
+		public virtual void OnSubmit(BaseEventData eventData)
+		{
+			Show();
+		}
+
+		/// <summary>As Unity: a "Dropdown List" with a Toggle an option, linked up and down, the chosen one on and selected; a row's change picks it.</summary>
+		public void Show()
+		{
+			if (!isActiveAndEnabled || !IsInteractable() || m_List != null)
+			{
+				return;
+			}
+			m_List = new GameObject("Dropdown List");
+			m_List.transform.SetParent(transform, false);
+			Toggle previous = null;
+			for (int i = 0; i < m_Options.Count; i++)
+			{
+				GameObject item = new GameObject("Item " + i + ": " + m_Options[i].text);
+				item.transform.SetParent(m_List.transform, false);
+				Toggle toggle = item.AddComponent<Toggle>();
+				toggle.SetIsOnWithoutNotify(i == m_Value);
+				int index = i;
+				toggle.onValueChanged.AddListener(on => OnSelectItem(index));
+				Navigation navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = previous, selectOnLeft = previous };
+				if (previous != null)
+				{
+					Navigation previousNavigation = previous.navigation;
+					previousNavigation.selectOnDown = toggle;
+					previousNavigation.selectOnRight = toggle;
+					previous.navigation = previousNavigation;
+				}
+				toggle.navigation = navigation;
+				if (i == m_Value)
+				{
+					toggle.Select();
+				}
+				previous = toggle;
+			}
+		}
+
+		void OnSelectItem(int index)
+		{
+			value = index;
+			Destroy(m_List);
+			m_List = null;
+			Select();
 		}
 
 		/// <summary>The caption shows the chosen option's text, as in Unity.</summary>

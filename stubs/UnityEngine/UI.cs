@@ -24,8 +24,42 @@ namespace UnityEngine.UI
 	{
 	}
 
-	public class HorizontalLayoutGroup : UIBehaviour
+	/// <summary>Places its active children in order, each its size and the spacing from the one before, as Unity's layout does before a frame is drawn.</summary>
+	public abstract class HorizontalOrVerticalLayoutGroup : UIBehaviour
 	{
+		[SerializeField]
+		protected float m_Spacing;
+
+		protected abstract Vector3 Step(RectTransform child);
+
+		void LateUpdate()
+		{
+			Vector3 place = Vector3.zero;
+			foreach (Transform child in transform)
+			{
+				if (child.gameObject.activeSelf && child is RectTransform rect)
+				{
+					rect.localPosition = place;
+					place += Step(rect);
+				}
+			}
+		}
+	}
+
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+	{
+		protected override Vector3 Step(RectTransform child)
+		{
+			return new Vector3(child.sizeDelta.x + m_Spacing, 0, 0);
+		}
+	}
+
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+	{
+		protected override Vector3 Step(RectTransform child)
+		{
+			return new Vector3(0, -child.sizeDelta.y - m_Spacing, 0);
+		}
 	}
 
 	/// <summary>Keeps its content and sensitivity; scrolling is not simulated, so there is no movement to stop or drag to end.</summary>
