@@ -167,4 +167,34 @@ public class ControllerTouchCameraTests
 			Assert.Equal(1, GameRun.Count(output, "OnObjectiveCompletedEvent"));
 		}
 	}
+
+	[Fact]
+	public void TheStickSaysNoToTheStorePageLoadsTheListsSecondRowAndPicksALanguage()
+	{
+		using (GameRun game = new GameRun())
+		{
+			// Viking (a DLC period) asks to open its store page: No; two maps saved, then the load list's second row (the one saved first);
+			// the language dropdown's second option
+			string[] pauseDown4 = { "press OpenPauseMenu", "wait 1", "press MenuDown", "press MenuDown", "press MenuDown", "press MenuDown" };
+			string output = game.Play(LevelEditorTests.NewMap.Concat(new[]
+			{
+				"controller joystick", "press MenuActivationLeft", "press MenuUp", "press MenuConfirm", "wait 1",
+				"press MenuRight", "press MenuRight", "press MenuRight", "press MenuRight", "press MenuRight", "press MenuConfirm", "wait 1",
+				"press MenuRight", "tree 2Buttons", "press MenuConfirm", "wait 1", "click Boulder", "mouseclick -6 3", "press Deselect"
+			}).Concat(pauseDown4).Concat(new[] { "press MenuConfirm", "wait 1", "type SaveFileNameInput Map One", "press Flip", "wait 1" })
+				.Concat(pauseDown4).Concat(new[] { "press MenuConfirm", "wait 1", "type SaveFileNameInput Map Two", "press Flip", "wait 1", "tree MapNameText" })
+				.Concat(pauseDown4).Concat(new[]
+			{
+				"press MenuDown", "press MenuConfirm", "wait 1", "press MenuDown", "press Flip", "wait 3", "tree MapNameText",
+				"press OpenPauseMenu", "wait 1", "press MenuDown", "press MenuConfirm", "wait 1",
+				"press MenuConfirm", "press MenuDown", "press MenuConfirm", "tree Languages", "tree KeybindingsButton"
+			}).ToArray());
+
+			Assert.Contains("No_Btn [selected]: Image, Button", output);
+			Assert.DoesNotContain("Steam overlay", output);
+			Assert.Equal(new[] { "MapNameText: TextMeshProUGUI \"Map Two\"\n", "MapNameText: TextMeshProUGUI \"Map One\"\n" }, LevelEditorTests.Trees(output, "MapNameText"));
+			Assert.Contains("LanguagesDropDown [selected]: Dropdown 1 \"Deutsch\"", output);
+			Assert.Contains("Text: TextMeshProUGUI \"Controllerbelegung zeigen\"", output);
+		}
+	}
 }
