@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>Online maps against the server stand-in: sign-in, browsing, my maps, downloads.</summary>
@@ -40,7 +41,7 @@ public class OnlineTests
 	/// <summary>What each "tree" of this root printed, in order (each piece runs to the next tree of it).</summary>
 	static string[] Trees(string output, string root)
 	{
-		return output.Split("\n" + root + "\n").Skip(1).ToArray();
+		return Regex.Split(output, "\n" + root + "(?::.*)?\n").Skip(1).ToArray();
 	}
 
 	/// <summary>A map or a list file as the game writes them: Base64 of a BinaryFormatter string holding JSON.</summary>
