@@ -63,6 +63,20 @@ public class SaveLoadTests
 			Assert.Contains("Image, InputField \"A round rock\"", output);
 			Assert.Contains("Waypoint_0: SpriteRenderer, CircleCollider2D, DragableWaypoint\nWaypoint_1: SpriteRenderer, CircleCollider2D, DragableWaypoint\n", output);
 		}
+		// a stray file in the maps folder is listed; loading it, or playing it, goes back to the main menu with the error
+		using (GameRun game = new GameRun())
+		{
+			Directory.CreateDirectory(game.DataFile("SaveFiles/Maps"));
+			File.WriteAllText(game.DataFile("SaveFiles/Maps/Old map.bak"), "notes");
+			string output = game.Play("wait 6", "click Continue_Btn",
+				"click EditorButton", "wait 1", "click LoadButton", "click Example(Clone)", "click LoadUIWindow(Clone)/LoadButton", "wait 3", "tree SafeArea", "click OK_Btn",
+				"click EditorButton", "wait 1", "click LoadButton", "click Example(Clone)", "click LoadUIWindow(Clone)/PlayButton", "wait 3", "tree SafeArea");
+
+			string[] screens = Regex.Split(output, "^SafeArea\n", RegexOptions.Multiline).Skip(1).ToArray();
+			Assert.Equal(2, screens.Length);
+			Assert.All(screens, screen => Assert.Contains("MainMenuWindow(Clone)", screen));
+			Assert.All(screens, screen => Assert.Contains("Title: TextMeshProUGUI \"Loading failed\"", screen));
+		}
 	}
 
 	[Fact]

@@ -17,6 +17,11 @@ public class ClickAndDrag : MonoBehaviour
         GameManager.Instance.PlayerInputComponent.ControllerChanged += OnReleased;
     }
 
+    private void OnDestroy()
+    {
+        GameManager.Instance.PlayerInputComponent.ControllerChanged -= OnReleased;
+    }
+
     private void Update()
     {
         if (_isClicked || FirstClick) {

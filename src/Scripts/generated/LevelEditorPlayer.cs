@@ -171,7 +171,8 @@ public class LevelEditorPlayer : MonoBehaviour
             if (Input.GetMouseButtonDown(0) && CheckHittingFirstObjectIsGround() && CurrentSelectedObjects.Count == 0)
             {
                 _selectedRecStartPos = PlayerInput.GetInputPosition();
-                _selectedRecEndPos.z = -10f;
+                _selectedRecStartPos.z = -10f;
+                _selectedRecEndPos = _selectedRecStartPos;
                 _dragging = true;
             }
 
@@ -282,6 +283,12 @@ public class LevelEditorPlayer : MonoBehaviour
             GameManager.Instance.PlayerInputComponent.ClickCopy -= Copy;
             GameManager.Instance.PlayerInputComponent.ClickPaste -= Paste;
             GameManager.Instance.PlayerInputComponent.ClickCopyPaste -= DirectCopy;
+            GameManager.Instance.PlayerInputComponent.ClickScaleUpRelease -= ScaleUpReleased;
+            GameManager.Instance.PlayerInputComponent.ClickScaleDownRelease -= ScaleDownReleased;
+            GameManager.Instance.PlayerInputComponent.ClickMultiPaste -= DirectCopy;
+            GameManager.Instance.PlayerInputComponent.ClickDeSelect -= Deselect;
+            GameManager.Instance.PlayerInputComponent.ClickMultiSelect -= MultiSelect;
+            GameManager.Instance.PlayerInputComponent.ClickFlip -= FlipAsset;
         }
 
         if (_selectedSquare)
@@ -819,7 +826,7 @@ public class LevelEditorPlayer : MonoBehaviour
             {
                 if (CheckMaxObjects())
                 {
-                    return;
+                    break;
                 }
 
                 Vector3 pos = mouse;
@@ -937,12 +944,12 @@ public class LevelEditorPlayer : MonoBehaviour
         {
             if (!_copiedObjects[i] || !_copiedObjects[i].activeSelf)
             {
-                return;
+                continue;
             }
 
             if (CheckMaxObjects())
             {
-                return;
+                break;
             }
 
             Vector3 pos = mouse;
@@ -1132,7 +1139,7 @@ public class LevelEditorPlayer : MonoBehaviour
 
         if (UndoList)
         {
-            if (UndoStack.Count > MaxListCount)
+            if (UndoStack.Count >= MaxListCount)
             {
                 UndoStack.RemoveAt(0);
             }
@@ -1140,7 +1147,7 @@ public class LevelEditorPlayer : MonoBehaviour
         }
         else
         {
-            if (RedoStack.Count > MaxListCount)
+            if (RedoStack.Count >= MaxListCount)
             {
                 RedoStack.RemoveAt(0);
             }
@@ -1254,6 +1261,10 @@ public class LevelEditorPlayer : MonoBehaviour
         foreach (RaycastHit2D h in hits)
         {
             SelectedObject objSelected = h.transform.GetComponentInParent<SelectedObject>();
+            if (!objSelected || CurrentSelectedObjects.Contains(objSelected))
+            {
+                continue;
+            }
             _clearRedo = false;
             SpawnSelection = false;
             CurrentSelectedObjects.Add(objSelected);
@@ -1284,6 +1295,10 @@ public class LevelEditorPlayer : MonoBehaviour
         foreach (RaycastHit2D h in hits)
         {
             SelectedObject objSelected = h.transform.GetComponentInParent<SelectedObject>();
+            if (!objSelected || CurrentSelectedObjects.Contains(objSelected))
+            {
+                continue;
+            }
             _clearRedo = false;
             SpawnSelection = false;
             ControllerSelection = false;

@@ -268,6 +268,7 @@ public class LevelEditorSaveLoad : MonoBehaviour
                                        obj.GetComponent<InteractableObject>().IsObjectiveToFind)
                             ? obj.GetComponent<InteractableObject>().TooltipToFindObject
                             : "",
+                        HasTranslationKey = obj.GetComponent<InteractableObject>() && obj.GetComponent<InteractableObject>().IsTranslationKey,
                         MovingLocations = movingPositionsSave,
                         AnimationType = (obj.GetComponent<AnimationHandler>()) 
                             ? obj.GetComponent<AnimationHandler>().CurrentAnimationType : AnimationTypes.Default, 
@@ -317,6 +318,7 @@ public class LevelEditorSaveLoad : MonoBehaviour
                                    obj.GetComponent<InteractableObject>().IsObjectiveToFind)
                         ? obj.GetComponent<InteractableObject>().TooltipToFindObject
                         : "",
+                    HasTranslationKey = obj.GetComponent<InteractableObject>() && obj.GetComponent<InteractableObject>().IsTranslationKey,
                     MovingLocations = movingPositionsSave,
                     AnimationType = (obj.GetComponent<AnimationHandler>()) 
                         ? obj.GetComponent<AnimationHandler>().CurrentAnimationType : AnimationTypes.Default, 
@@ -539,6 +541,7 @@ public class LevelEditorSaveLoad : MonoBehaviour
             if (!File.Exists(filename))
             {
                 Debug.LogError("File not found: " + filename);
+                DBManager.ReturnToMainMenu("FAILED_TO_LOAD_ERROR_TITLE", "FAILED_TO_LOAD_ERROR_TEXT");
                 yield break;
             }
         }
@@ -596,6 +599,7 @@ public class LevelEditorSaveLoad : MonoBehaviour
             if (!File.Exists(filename))
             {
                 Debug.LogError("File not found: " + filename);
+                DBManager.ReturnToMainMenu("FAILED_TO_LOAD_ERROR_TITLE", "FAILED_TO_LOAD_ERROR_TEXT");
                 yield break;
             }
         }
@@ -678,13 +682,10 @@ public class LevelEditorSaveLoad : MonoBehaviour
         if (playmode)
         {
             GameManager.Instance.CanSaveRemote = !info.HasBeenUploadedToServer;
-            yield return ClearPlayAreaOverTime();
             yield return SpawnItemsFromSaveOverTime(info);
             yield return ObjectivesSaveLoad.ClearCurrentLevelProgress(levelName);
             yield return GameManager.Instance.StartPlayMode(levelData, GameManager.Instance.CurrentLevelName, false);
             PlayEditSwapUI.OpenWindow();
-            HiddenAnalytics.Instance.EndEditor();
-            HiddenAnalytics.Instance.StartEditor();
         }
         else
         {
@@ -726,8 +727,8 @@ public class LevelEditorSaveLoad : MonoBehaviour
             if (objectList[ind])
             {
                 GameObject.Destroy(objectList[ind].gameObject);
-                objectList.RemoveAt(ind);
             }
+            objectList.RemoveAt(ind);
 
             idx--;
             if (LoadingScreenUIWindow.ActiveUIWindow)

@@ -100,7 +100,7 @@ public class ListItem : MonoBehaviour, IPointerDownHandler, IPointerExitHandler
         {
             foreach (SelectedObject obj in LevelEditorPlayer.CurrentSelectedObjects)
             {
-                if (obj.ClickAndDragComponent.IsMoving())
+                if (obj.ClickAndDragComponent && obj.ClickAndDragComponent.IsMoving())
                 {
                     Destroy(obj.gameObject);
                 }

@@ -487,7 +487,7 @@ public class LevelBuilderUIWindow : UIWindow
 		{
 			//LEFT
 			TooltipBoxRect.pivot = new Vector2(0, 0);
-			TooltipBoxRect.transform.position = ToolTipFollowBox.transform.position + new Vector3(5, _toolTipBottomLine ? ToolTipFollowBox.rect.width * _canvasRect.transform.localScale.x : 0, 0);
+			TooltipBoxRect.transform.position = ToolTipFollowBox.transform.position + new Vector3(5, _toolTipBottomLine ? ToolTipFollowBox.rect.height * _canvasRect.transform.localScale.y : 0, 0);
 			return;
 		}
 		if(_canvasRect.sizeDelta.x / 2 > ToolTipFollowBox.transform.position.x)

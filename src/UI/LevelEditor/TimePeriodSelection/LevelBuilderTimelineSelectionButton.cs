@@ -39,11 +39,18 @@ public class LevelBuilderTimelineSelectionButton : MonoBehaviour
             };
         }
 
-        DLCManager.DLCStateUpdated += () => 
-        {
-            IsDLCAvailable = DLCManager.IsDLCTimeperiodAvailable(LinkedTimeperiod);
-            UpdateDLCLockstateVisuals();
-        };
+        DLCManager.DLCStateUpdated += OnDLCStateUpdated;
+    }
+
+    private void OnDisable()
+    {
+        DLCManager.DLCStateUpdated -= OnDLCStateUpdated;
+    }
+
+    private void OnDLCStateUpdated()
+    {
+        IsDLCAvailable = DLCManager.IsDLCTimeperiodAvailable(LinkedTimeperiod);
+        UpdateDLCLockstateVisuals();
     }
 
     public void UpdateDLCLockstateVisuals()

@@ -174,7 +174,7 @@ public class SaveUIWindow : UIWindow
         _saveFileScrollRect.enabled = active;
         _saveFileName.enabled = active;
         _saveFileBtn.enabled = active;
-        _saveFileBtn.enabled = active;
+        _deleteBtn.enabled = active;
     }
 
     public override void Close()
