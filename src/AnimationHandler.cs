@@ -108,7 +108,7 @@ public class AnimationHandler : MonoBehaviour
         SkeletonAnimation.AnimationState.SetAnimation(0, animations[random], true);
         SkeletonAnimation.Skeleton.SetToSetupPose();
 
-        _timeUntilNextAnimation = Time.time + animations[random].Duration * SkeletonAnimation.timeScale * 3f;
+        _timeUntilNextAnimation = Time.time + animations[random].Duration / SkeletonAnimation.timeScale * 3f;
     }
 
     public void StopDragAnimation()

@@ -35,6 +35,7 @@ public class InteractableBuilding : InteractableObject
 
     public override void ResetToStart()
     {
+        base.ResetToStart();
         IsShowingBuilding = false;
         ToggleInside(false);
     }

@@ -59,6 +59,11 @@ public class InteractableDestructible : InteractableObject
 
     public override void OnObjectClicked()
     {
+        if (!GameManager.Instance.IsInPlayMode && !GameManager.Instance.IsPlaying)
+        {
+            return;
+        }
+
         base.OnObjectClicked();
         HandleDestructable();
     }

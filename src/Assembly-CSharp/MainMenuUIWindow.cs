@@ -286,6 +286,7 @@ public class MainMenuUIWindow : UIWindow
 
     public override void Close()
     {
+        GameManager.Instance.OnOnlineStateChanged -= OnlineModeChanged;
         if (ActiveUIWindow)
         {
             Destroy(ActiveUIWindow.gameObject);

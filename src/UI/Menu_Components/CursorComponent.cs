@@ -270,7 +270,7 @@ public class CursorComponent : MonoBehaviour
             if (_currentMouseState != MouseState.point)
             {
                 _currentMouseState = MouseState.point;
-                Cursor.SetCursor(PointTexture, new Vector2(MoveTexture.width / 2, MoveTexture.height / 2), CursorMode.ForceSoftware);
+                Cursor.SetCursor(PointTexture, new Vector2(PointTexture.width / 2, PointTexture.height / 2), CursorMode.ForceSoftware);
             }
         }
     }

@@ -113,6 +113,7 @@ public class MapSelectionUIWindow : UIWindow
         ClearProgressButton.onClick.AddListener(ClearLocalLevelProgress);
         ClearProgressButton.onClick.AddListener(GameManager.Instance.PlayButtonClickSound);
 
+        _mapSelectionList.Clear();
         var realIndex = 0;
         for (var i = 0; i < ViewportContent.childCount; i++)
         {

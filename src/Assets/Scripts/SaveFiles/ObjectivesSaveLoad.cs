@@ -182,6 +182,6 @@ public class ObjectivesSaveLoad : MonoBehaviour
 
     public static bool HasStartedMap(string fileName)
     {
-        return File.Exists(_fileLocation  + "/" + fileName + ".dat");
+        return File.Exists(_fileLocation  + "/" + fileName.Replace(" ", "_") + ".dat");
     }
 }
