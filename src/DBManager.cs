@@ -59,7 +59,7 @@ public static class DBManager
 		});
 		if (webrequestWasSuccessful == false)
 		{
-			if (webrequestResponse.Length <= 0 || webrequestResponse[0] != '0')
+			if (webrequestResponse.Length <= 0 || char.IsDigit(webrequestResponse[0]))
 			{
 				LoadingScreenUIWindow.ActiveUIWindow.SetProgress(0.6f);
 				yield return RegisterRemotePlayer(closeLoadingScreen);
@@ -855,7 +855,7 @@ public static class DBManager
 			}
 
 		#endregion
-		UnityWebRequest www = UnityWebRequest.Post(url, form);
+		using UnityWebRequest www = UnityWebRequest.Post(url, form);
 		www.SendWebRequest();
 		
 		while (www.isDone == false)

@@ -93,9 +93,9 @@ public class OnlineTests
 			game.Settings["http_proxy"] = server.Proxy;
 
 			string output = game.Play("wait 6", "click Continue_Btn", "click OnlineMaps", "wait 5", "click OnlineButton", "wait 5", "tree Content", "tree NextButton",
-				"choose OrderByDropdown 4", "wait 2", "tree Content", "click NextButton", "wait 2", "tree Content",
+				"choose OrderByDropdown 4", "wait 2", "tree Content", "click NextButton", "wait 2", "tree Content", "click ExampleButton(Clone)",
 				"type SearchPlayerInput bob", "wait 2", "tree Content",
-				"type SearchMapInput castle", "wait 2", "tree Content",
+				"type SearchMapInput castle", "wait 2", "tree Content", "click PlayButton", "wait 2",
 				"type SearchPlayerInput alice", "wait 2", "tree Content", "tree NoneWereFoundText",
 				"click PlayedLevelsButton", "wait 2", "tree Content");
 			string[] pages = Trees(output, "Content");
@@ -111,6 +111,8 @@ public class OnlineTests
 			Assert.Equal(12, GameRun.Count(pages[3], "NameOfTheMap"));
 			Assert.Equal(1, GameRun.Count(pages[4], "NameOfTheMap"));
 			Assert.Contains("\"Castle Hunt\"", pages[4]);
+			// the map picked on the second page (Map number 2) is not picked in a new list, so Play starts nothing
+			Assert.DoesNotContain("Loading Castle Hunt", output);
 			Assert.Equal(0, GameRun.Count(pages[5], "NameOfTheMap"));
 			Assert.Contains("NoneWereFoundText: TextMeshProUGUI \"No maps were found.\"", output);
 			Assert.Equal(1, GameRun.Count(pages[6], "NameOfTheMap"));

@@ -39,7 +39,7 @@ namespace UnityEngine.Networking
 		}
 	}
 
-	public class UnityWebRequest
+	public class UnityWebRequest : IDisposable
 	{
 		static readonly HttpClient _client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 		static readonly List<UnityWebRequest> _pending = new List<UnityWebRequest>();
@@ -119,6 +119,11 @@ namespace UnityEngine.Networking
 					request.Dispose();
 				}
 			}
+		}
+
+		/// <summary>Unity releases the request's native side here; this one holds nothing once its HttpRequestMessage is released at the end of Fetch.</summary>
+		public void Dispose()
+		{
 		}
 
 		/// <summary>Called by the frame loop at the start of each frame: waits for the requests in flight and gives their results.</summary>

@@ -1270,7 +1270,7 @@ public class GameManager : MonoBehaviour
 		float startTime = Time.time + 2f;
 
 		string ConnectionCheckURL = "http://game-server.example/HiddenPHPFiles/Secured_ConfirmOnlineCheckTest.php";
-		UnityWebRequest www = new UnityWebRequest(ConnectionCheckURL);
+		using UnityWebRequest www = new UnityWebRequest(ConnectionCheckURL);
 		www.timeout = 5;
 
 		yield return www.SendWebRequest();
@@ -1300,7 +1300,7 @@ public class GameManager : MonoBehaviour
 		float startTime = Time.time + 2f;
 
 		string ConnectionCheckURL = "http://game-server.example/HiddenPHPFiles/Secured_ConfirmOnlineCheckTest.php";
-		UnityWebRequest www = new UnityWebRequest(ConnectionCheckURL);
+		using UnityWebRequest www = new UnityWebRequest(ConnectionCheckURL);
 		www.timeout = 5;
 
 		yield return www.SendWebRequest();

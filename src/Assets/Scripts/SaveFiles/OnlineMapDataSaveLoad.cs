@@ -132,7 +132,7 @@ public class OnlineMapDataSaveLoad : MonoBehaviour
 
     public static IEnumerator MarkMapIdAsPlayed(int mapID)
     {
-        var favMap = FavoriteMaps.FirstOrDefault(mapInfo => mapInfo.MapId == DBManager.CurrentMapInfo.MapId);
+        var favMap = FavoriteMaps.FirstOrDefault(mapInfo => mapInfo.MapId == mapID);
 
         if (favMap != null && !favMap.Played)
         {
@@ -142,7 +142,7 @@ public class OnlineMapDataSaveLoad : MonoBehaviour
 
         yield return null;
 
-        var downloadMap = DownloadedMaps.FirstOrDefault(mapInfo => mapInfo.MapId == DBManager.CurrentMapInfo.MapId);
+        var downloadMap = DownloadedMaps.FirstOrDefault(mapInfo => mapInfo.MapId == mapID);
 
         if (downloadMap != null && !downloadMap.Played)
         {

@@ -90,7 +90,7 @@ public class MyMapsUIWindow : UIWindow
         
         if (LoadingScreenUIWindow.ActiveUIWindow)
         {
-            Destroy(ActiveUIWindow.gameObject);
+            LoadingScreenUIWindow.ActiveUIWindow.Close();
         }
 
         ActiveUIWindow = null;

@@ -319,7 +319,7 @@ public class EditorLevelSelectionUIWindow : UIWindow
             }
 
             _backButton.interactable = true;
-            _playButton.interactable = true;
+            _playButton.interactable = _selectedMap >= 0;
             if (GameManager.Instance.CurrentOnlineState == OnlineState.Online)
             {
                 _playRandomButton.interactable = true;
@@ -365,7 +365,7 @@ public class EditorLevelSelectionUIWindow : UIWindow
     void NextPage()
     {
         _prevPageBtn.interactable = true;
-        _canUseRightPage = true;
+        _canUseLeftPage = true;
         _currentPageIndex++;
         RecollectAllLevels();
     }
@@ -863,9 +863,10 @@ public class EditorLevelSelectionUIWindow : UIWindow
 
     public IEnumerator GetAllLevels(string[] leveldata)
     {
-        if (leveldata == null) { if (LoadingScreenUIWindow.ActiveUIWindow) { LoadingScreenUIWindow.ActiveUIWindow.Close(); } yield break; }
+        if (leveldata == null) { if (LoadingScreenUIWindow.ActiveUIWindow) { LoadingScreenUIWindow.ActiveUIWindow.Close(); } CreateNewButtons(); yield break; }
         Debug.Log("Parsing an array of " + leveldata.Length + " strings");
         _mapButtons.Clear();
+        _selectedMap = -1;
         List<MapInfo> onlineMaps = new List<MapInfo>();
         if (leveldata.Length > 0)
         {
