@@ -200,7 +200,7 @@ public static class DBManager
 		}
 		
 		LevelEditorSaveLoad.Translated = false;
-		LevelEditorSaveLoad.TranslationTest = string.Empty;
+		LevelEditorSaveLoad.TranslatedTooltips = string.Empty;
 		bool webrequestWasSuccessful = false;
 		string webrequestResponse = "";
 		string url = "http://brilerio.example/HiddenPHPFiles/Secured_LevelDataSaver_New.php";

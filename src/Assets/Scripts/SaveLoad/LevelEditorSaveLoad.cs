@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Manager_Classes;
 using I2.Loc;
 using Rewired.Integration.UnityUI;
 using TMPro;
@@ -40,8 +39,8 @@ public class LevelEditorSaveLoad : MonoBehaviour
             bf.Serialize(stream, level);
         }
 
-        var test = Convert.ToBase64String(stream.ToArray());
-        yield return (DBManager.SaveLevelRemote(levelName, test));
+        var encodedLevel = Convert.ToBase64String(stream.ToArray());
+        yield return (DBManager.SaveLevelRemote(levelName, encodedLevel));
     }
     public static IEnumerator RemoteLoadLevel(byte[] bytes, string levelName)
     {
@@ -182,10 +181,10 @@ public class LevelEditorSaveLoad : MonoBehaviour
             bf.Serialize(stream, level);
         }
 
-        var test = Convert.ToBase64String(stream.ToArray());
+        var encodedLevel = Convert.ToBase64String(stream.ToArray());
         try
         {
-            File.WriteAllText(filename, test);
+            File.WriteAllText(filename, encodedLevel);
         }
         catch (ArgumentException)
         {
@@ -760,7 +759,7 @@ public class LevelEditorSaveLoad : MonoBehaviour
         var objectCount = info.ObjectsSavingList.Count;
         var objectIndex = objectCount;
         var prefabInstanceCounter = 100;
-        var _translation = string.Empty;
+        var tooltipsToTranslate = string.Empty;
         List<InteractableObject> interactableObjects = new List<InteractableObject>();
         foreach (var savedObj in info.ObjectsSavingList)
         {
@@ -841,8 +840,8 @@ public class LevelEditorSaveLoad : MonoBehaviour
                             interactable.IsObjectiveToFind = objData.IsObjective;
                             if (DBManager.CurrentMapInfo != null)
                             {
-                                _translation += objData.TooltipInfo;
-                                _translation += "|";
+                                tooltipsToTranslate += objData.TooltipInfo;
+                                tooltipsToTranslate += "|";
                                 interactableObjects.Add(interactable);
                             }
 
@@ -878,14 +877,14 @@ public class LevelEditorSaveLoad : MonoBehaviour
             }
         }
 
-        if (GameManager.Instance.CurrentOnlineState == OnlineState.Online && _translation != string.Empty)
+        if (GameManager.Instance.CurrentOnlineState == OnlineState.Online && tooltipsToTranslate != string.Empty)
         {
-            GoogleTranslation.Translate(_translation, "", LocalizationManager.CurrentLanguageCode, OnTranslationReady);
+            GoogleTranslation.Translate(tooltipsToTranslate, "", LocalizationManager.CurrentLanguageCode, OnTranslationReady);
 
             yield return TranslationReady();
-            if (Translated && TranslationTest != null)
+            if (Translated && TranslatedTooltips != null)
             {
-                string[] toolTipsSplit = TranslationTest.Split('|');
+                string[] toolTipsSplit = TranslatedTooltips.Split('|');
                 for (int i = 0; i < interactableObjects.Count(); i++)
                 {
                     if (i < toolTipsSplit.Length)
@@ -896,7 +895,7 @@ public class LevelEditorSaveLoad : MonoBehaviour
             }
 
             Translated = false;
-            TranslationTest = String.Empty;
+            TranslatedTooltips = String.Empty;
         }
 
         CanLinkToParent = true;
@@ -917,7 +916,7 @@ public class LevelEditorSaveLoad : MonoBehaviour
 
 
     public static bool Translated = false;
-    public static string TranslationTest = String.Empty;
+    public static string TranslatedTooltips = String.Empty;
 
     public static void OnTranslationReady(string result, string error)
     {
@@ -926,14 +925,14 @@ public class LevelEditorSaveLoad : MonoBehaviour
         if (error != null)
         {
             Debug.LogError(error);
-            TranslationTest = String.Empty;
+            TranslatedTooltips = String.Empty;
         }
         else
         {
-            TranslationTest = result;
+            TranslatedTooltips = result;
         }
 
-        TranslationTest = result;
+        TranslatedTooltips = result;
     }
 
     public static IEnumerator TranslationReady()
