@@ -27,20 +27,20 @@ public class DrawingCanvas : MonoBehaviour
     //find placed objects sizes and adjust the canvas accordingly
     public void SetPlayField()
     {
-        SelectedObject[] _placedObjects = FindObjectsOfType<SelectedObject>();
+        SelectedObject[] placedObjects = FindObjectsOfType<SelectedObject>();
         EditObject.SetActive(false);
         PlayObject.SetActive(true);
         float X = _minBoundsX;
         float Y = _minBoundsY;
 
         //find object(s) which are to far from players vision
-        foreach (SelectedObject Object in _placedObjects)
+        foreach (SelectedObject placedObject in placedObjects)
         {
-            SpriteRenderer BoundsSprite = Object.GetComponentInChildren<SpriteRenderer>();
+            SpriteRenderer BoundsSprite = placedObject.GetComponentInChildren<SpriteRenderer>();
             if (BoundsSprite)
             {
-                float tempX = BoundsSprite.bounds.size.x + Mathf.Abs(Object.transform.position.x) * 2;
-                float tempY = BoundsSprite.bounds.size.y + Mathf.Abs(Object.transform.position.y) * 2;
+                float tempX = BoundsSprite.bounds.size.x + Mathf.Abs(placedObject.transform.position.x) * 2;
+                float tempY = BoundsSprite.bounds.size.y + Mathf.Abs(placedObject.transform.position.y) * 2;
 
                 if (X < Mathf.Abs(tempX))
                 {

@@ -564,21 +564,21 @@ public class LevelEditorPlayer : MonoBehaviour
             }
 
             //Gets the list for the last action
-            List<ActionWithObject> civilianActionWithObjects = new List<ActionWithObject>();
+            List<ActionWithObject> recordedActions = new List<ActionWithObject>();
             foreach (ActionWithObject o in UndoStack.Last())
             {
                 ActionWithObject ra = o.RevertActionOnObject();
 
                 if (ra != null)
                 {
-                    civilianActionWithObjects.Add(ra);
+                    recordedActions.Add(ra);
                 }
             }
 
             UndoStack.Remove(UndoStack.Last());
-            if (civilianActionWithObjects.Count > 0)
+            if (recordedActions.Count > 0)
             {
-                AddToStack(false, civilianActionWithObjects);
+                AddToStack(false, recordedActions);
             }
             if (ObjectivesDisplayUI.ActiveUIWindow)
             {
@@ -604,19 +604,19 @@ public class LevelEditorPlayer : MonoBehaviour
         }
 
         redoing = true;
-        List<ActionWithObject> civilianActionWithObjects = new List<ActionWithObject>();
+        List<ActionWithObject> recordedActions = new List<ActionWithObject>();
         foreach (ActionWithObject o in RedoStack.Last())
         {
             ActionWithObject ra = o.RevertActionOnObject();
 
             if (ra != null)
             {
-                civilianActionWithObjects.Add(ra);
+                recordedActions.Add(ra);
             }
         }
-        if (civilianActionWithObjects.Count > 0)
+        if (recordedActions.Count > 0)
         {
-            AddToStack(true, civilianActionWithObjects);
+            AddToStack(true, recordedActions);
         }
         RedoStack.Remove(RedoStack.Last());
 
@@ -740,13 +740,13 @@ public class LevelEditorPlayer : MonoBehaviour
 
         ClearRedoStack();
 
-        List<ActionWithObject> civilianActionWithObjects = new List<ActionWithObject>();
+        List<ActionWithObject> recordedActions = new List<ActionWithObject>();
 
         foreach (SelectedObject curObj in CurrentSelectedObjects)
         {
             if (curObj != null)
             {
-                RecordAction(ref civilianActionWithObjects, curObj, UndoType.Delete);
+                RecordAction(ref recordedActions, curObj, UndoType.Delete);
 
                 foreach (UniqueIdentificationComponent o in curObj.GetComponentsInChildren<UniqueIdentificationComponent>())
                 {
@@ -761,9 +761,9 @@ public class LevelEditorPlayer : MonoBehaviour
         }
         CurrentSelectedObjects.Clear();
 
-        if (civilianActionWithObjects.Count > 0)
+        if (recordedActions.Count > 0)
         {
-            AddToStack(true, civilianActionWithObjects);
+            AddToStack(true, recordedActions);
         }
         if (ObjectivesDisplayUI.ActiveUIWindow)
         {
@@ -806,7 +806,7 @@ public class LevelEditorPlayer : MonoBehaviour
 
         ClearSelection();
 
-        List<ActionWithObject> civilianActionWithObjects = new List<ActionWithObject>();
+        List<ActionWithObject> recordedActions = new List<ActionWithObject>();
 
         Vector3 mouse = Camera.main.ScreenToWorldPoint(PlayerManager.Instance.ControllerPos);
         if (!PlayerInput.UsingController)
@@ -843,13 +843,13 @@ public class LevelEditorPlayer : MonoBehaviour
                 CurrentObjects.Add(o);
                 o.GetComponent<UniqueIdentificationComponent>().ObjectName = _copiedObjects[i].GetComponent<UniqueIdentificationComponent>().ObjectName;
 
-                civilianActionWithObjects = PasteBehavior(o, civilianActionWithObjects, _copiedObjects[i]);
+                recordedActions = PasteBehavior(o, recordedActions, _copiedObjects[i]);
             }
         }
 
-        if (civilianActionWithObjects.Count > 0)
+        if (recordedActions.Count > 0)
         {
-            AddToStack(true, civilianActionWithObjects);
+            AddToStack(true, recordedActions);
         }
     }
 
@@ -938,7 +938,7 @@ public class LevelEditorPlayer : MonoBehaviour
             return;
         }
         ClearRedoStack();
-        List<ActionWithObject> civilianActionWithObjects = new List<ActionWithObject>();
+        List<ActionWithObject> recordedActions = new List<ActionWithObject>();
         Vector3 mouse = Camera.main.ScreenToWorldPoint(new Vector2(Screen.width / 2, Screen.height / 2));
         for (int i = 0; i < _copiedObjects.Count; i++)
         {
@@ -966,12 +966,12 @@ public class LevelEditorPlayer : MonoBehaviour
             CurrentObjects.Add(o);
             o.GetComponent<UniqueIdentificationComponent>().ObjectName = _copiedObjects[i].GetComponent<UniqueIdentificationComponent>().ObjectName;
 
-            civilianActionWithObjects = PasteBehavior(o, civilianActionWithObjects, _copiedObjects[i]);
+            recordedActions = PasteBehavior(o, recordedActions, _copiedObjects[i]);
         }
 
-        if (civilianActionWithObjects.Count > 0)
+        if (recordedActions.Count > 0)
         {
-            AddToStack(true, civilianActionWithObjects);
+            AddToStack(true, recordedActions);
         }
     }
 
@@ -1049,20 +1049,20 @@ public class LevelEditorPlayer : MonoBehaviour
         }
 
         ClearRedoStack();
-        List<ActionWithObject> civilianActionWithObjects = new List<ActionWithObject>();
+        List<ActionWithObject> recordedActions = new List<ActionWithObject>();
 
         foreach (SelectedObject curObj in CurrentSelectedObjects)
         {
             if (curObj != null)
             {
-                RecordAction(ref civilianActionWithObjects, curObj, UndoType.Flip);
+                RecordAction(ref recordedActions, curObj, UndoType.Flip);
                 curObj.Flip();
             }
         }
 
-        if (civilianActionWithObjects.Count > 0)
+        if (recordedActions.Count > 0)
         {
-            AddToStack(true, civilianActionWithObjects);
+            AddToStack(true, recordedActions);
         }
     }
 

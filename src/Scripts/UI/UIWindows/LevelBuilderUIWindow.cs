@@ -407,38 +407,38 @@ public class LevelBuilderUIWindow : UIWindow
 
 	public static void AddTooltipToButton(GameObject obj, string tooltip, bool isBottomLine = false, bool isTranslation = false, string translationSubCat = "InGame", bool isTopLine = false)
 	{
-		ButtonHighlight a = obj.AddComponent<ButtonHighlight>();
-		a.OnPointerEntered += (GameObject go) => { PointerEnter(obj, tooltip, isBottomLine, isTranslation, translationSubCat, isTopLine); };
-		a.OnPointerExited += (GameObject go) => { PointerExit(); };
+		ButtonHighlight highlight = obj.AddComponent<ButtonHighlight>();
+		highlight.OnPointerEntered += (GameObject go) => { PointerEnter(obj, tooltip, isBottomLine, isTranslation, translationSubCat, isTopLine); };
+		highlight.OnPointerExited += (GameObject go) => { PointerExit(); };
 	}
 
 	public static void AddTooltipToButtonOnOtherLocation(GameObject obj, GameObject otherLocation, string tooltip, bool isBottomLine = false, bool isTranslation = false, string translationSubCat = "InGame", bool isTopLine = false)
 	{
-		ButtonHighlight a = obj.AddComponent<ButtonHighlight>();
-		a.OnPointerEntered += (GameObject go) => { PointerEnter(otherLocation, tooltip, isBottomLine, isTranslation, translationSubCat, isTopLine); };
-		a.OnPointerExited += (GameObject go) => { PointerExit(); };
+		ButtonHighlight highlight = obj.AddComponent<ButtonHighlight>();
+		highlight.OnPointerEntered += (GameObject go) => { PointerEnter(otherLocation, tooltip, isBottomLine, isTranslation, translationSubCat, isTopLine); };
+		highlight.OnPointerExited += (GameObject go) => { PointerExit(); };
 	}
 
 	public static void RemoveToolTip(GameObject obj)
 	{
-		ButtonHighlight a = obj.GetComponent<ButtonHighlight>();
-		if(a)
+		ButtonHighlight highlight = obj.GetComponent<ButtonHighlight>();
+		if(highlight)
 		{
-			GameObject.DestroyImmediate(a);
+			GameObject.DestroyImmediate(highlight);
 		}
 	}
 
 	public static void ChangeTooltipButton(GameObject obj, string tooltip, bool isBottomLine = false, bool isTranslation = false, string translationSubCat = "InGame", bool isTopLine = false)
 	{
-		ButtonHighlight a = obj.GetComponent<ButtonHighlight>();
-		if(a)
+		ButtonHighlight oldHighlight = obj.GetComponent<ButtonHighlight>();
+		if(oldHighlight)
 		{
-			GameObject.DestroyImmediate(a);
+			GameObject.DestroyImmediate(oldHighlight);
 		}
 
-		ButtonHighlight b = obj.AddComponent<ButtonHighlight>();
-		b.OnPointerEntered += (GameObject go) => { PointerEnter(obj, tooltip, isBottomLine, isTranslation, translationSubCat, isTopLine); };
-		b.OnPointerExited += (GameObject go) => { PointerExit(); };
+		ButtonHighlight newHighlight = obj.AddComponent<ButtonHighlight>();
+		newHighlight.OnPointerEntered += (GameObject go) => { PointerEnter(obj, tooltip, isBottomLine, isTranslation, translationSubCat, isTopLine); };
+		newHighlight.OnPointerExited += (GameObject go) => { PointerExit(); };
 	}
 	#endregion
 
@@ -461,9 +461,9 @@ public class LevelBuilderUIWindow : UIWindow
 			TooltipBoxText.text = tooltip;
 		}
 
-		float newXX = 30 + TooltipBoxText.text.Length * 13;
+		float newWidth = 30 + TooltipBoxText.text.Length * 13;
 
-		TooltipBoxRect.sizeDelta = new Vector2(newXX, TooltipBoxRect.sizeDelta.y);
+		TooltipBoxRect.sizeDelta = new Vector2(newWidth, TooltipBoxRect.sizeDelta.y);
 
 		TooltipBoxRect.transform.SetAsLastSibling();
 		TooltipBoxRect.gameObject.SetActive(true);
@@ -565,9 +565,9 @@ public class LevelBuilderUIWindow : UIWindow
 		{
 			if(_slideRect.sizeDelta.x <= _slideSize)
 			{
-				float newXX = Mathf.Lerp(_slideRect.sizeDelta.x, _slideSize, _sliderSpeed * Time.deltaTime);
+				float newWidth = Mathf.Lerp(_slideRect.sizeDelta.x, _slideSize, _sliderSpeed * Time.deltaTime);
 
-				_slideRect.sizeDelta = new Vector2(newXX, _slideRect.sizeDelta.y);
+				_slideRect.sizeDelta = new Vector2(newWidth, _slideRect.sizeDelta.y);
 			}
 			else
 			{
@@ -579,9 +579,9 @@ public class LevelBuilderUIWindow : UIWindow
 		{
 			if(_slideRect.sizeDelta.x >= 100 + 10)
 			{
-				float newXX = Mathf.Lerp(_slideRect.sizeDelta.x, 100, _sliderSpeed * Time.deltaTime);
+				float newWidth = Mathf.Lerp(_slideRect.sizeDelta.x, 100, _sliderSpeed * Time.deltaTime);
 
-				_slideRect.sizeDelta = new Vector2(newXX, _slideRect.sizeDelta.y);
+				_slideRect.sizeDelta = new Vector2(newWidth, _slideRect.sizeDelta.y);
 			}
 			else
 			{
@@ -602,9 +602,9 @@ public class LevelBuilderUIWindow : UIWindow
 		{
 			if(_colorRect.sizeDelta.x <= _colorSizeMax)
 			{
-				float newXX = Mathf.Lerp(_colorRect.sizeDelta.x, _colorSizeMax + 30, _sliderSpeed * Time.deltaTime);
+				float newWidth = Mathf.Lerp(_colorRect.sizeDelta.x, _colorSizeMax + 30, _sliderSpeed * Time.deltaTime);
 
-				_colorRect.sizeDelta = new Vector2(newXX, _colorRect.sizeDelta.y);
+				_colorRect.sizeDelta = new Vector2(newWidth, _colorRect.sizeDelta.y);
 			}
 			else
 			{
@@ -616,9 +616,9 @@ public class LevelBuilderUIWindow : UIWindow
 		{
 			if(_colorRect.sizeDelta.x >= _colorSizeMin)
 			{
-				float newXX = Mathf.Lerp(_colorRect.sizeDelta.x, _colorSizeMin - 30, _sliderSpeed * Time.deltaTime);
+				float newWidth = Mathf.Lerp(_colorRect.sizeDelta.x, _colorSizeMin - 30, _sliderSpeed * Time.deltaTime);
 
-				_colorRect.sizeDelta = new Vector2(newXX, _colorRect.sizeDelta.y);
+				_colorRect.sizeDelta = new Vector2(newWidth, _colorRect.sizeDelta.y);
 			}
 			else
 			{
@@ -639,9 +639,9 @@ public class LevelBuilderUIWindow : UIWindow
 		{
 			if(_saveLoadRect.sizeDelta.x <= _saveLoadSizeMax)
 			{
-				float newXX = Mathf.Lerp(_saveLoadRect.sizeDelta.x, _saveLoadSizeMax + 30, _sliderSpeed * Time.deltaTime);
+				float newWidth = Mathf.Lerp(_saveLoadRect.sizeDelta.x, _saveLoadSizeMax + 30, _sliderSpeed * Time.deltaTime);
 
-				_saveLoadRect.sizeDelta = new Vector2(newXX, _saveLoadRect.sizeDelta.y);
+				_saveLoadRect.sizeDelta = new Vector2(newWidth, _saveLoadRect.sizeDelta.y);
 			}
 			else
 			{
@@ -653,9 +653,9 @@ public class LevelBuilderUIWindow : UIWindow
 		{
 			if(_saveLoadRect.sizeDelta.x >= _SaveLoadSizeMin)
 			{
-				float newXX = Mathf.Lerp(_saveLoadRect.sizeDelta.x, _SaveLoadSizeMin - 30, _sliderSpeed * Time.deltaTime);
+				float newWidth = Mathf.Lerp(_saveLoadRect.sizeDelta.x, _SaveLoadSizeMin - 30, _sliderSpeed * Time.deltaTime);
 
-				_saveLoadRect.sizeDelta = new Vector2(newXX, _saveLoadRect.sizeDelta.y);
+				_saveLoadRect.sizeDelta = new Vector2(newWidth, _saveLoadRect.sizeDelta.y);
 			}
 			else
 			{
@@ -803,24 +803,24 @@ public class LevelBuilderUIWindow : UIWindow
 
 	private void SpawnObjectInList(GameObject obj)
 	{
-		ListItem newBattleROyaleItem = Instantiate(_listItem.gameObject).GetComponent<ListItem>();
-		newBattleROyaleItem.transform.SetParent(_topContent.transform);
+		ListItem newListItem = Instantiate(_listItem.gameObject).GetComponent<ListItem>();
+		newListItem.transform.SetParent(_topContent.transform);
 
 		Vector2 pos = _topContent.GetComponent<RectTransform>().sizeDelta;
 		pos.y = 0;
 		pos.x += _marge;
 
-		newBattleROyaleItem.transform.localPosition = pos;
-		_topContent.GetComponent<RectTransform>().sizeDelta += new Vector2(newBattleROyaleItem.GetComponent<RectTransform>().rect.width + _marge, 0);
-		newBattleROyaleItem.transform.localScale = new Vector3(1, 1, 1);
+		newListItem.transform.localPosition = pos;
+		_topContent.GetComponent<RectTransform>().sizeDelta += new Vector2(newListItem.GetComponent<RectTransform>().rect.width + _marge, 0);
+		newListItem.transform.localScale = new Vector3(1, 1, 1);
 
-		newBattleROyaleItem.ChangeImgage(obj);
+		newListItem.ChangeImgage(obj);
 
-		newBattleROyaleItem.name = obj.name;
+		newListItem.name = obj.name;
 
-		ItemsInList.Add(newBattleROyaleItem.gameObject);
+		ItemsInList.Add(newListItem.gameObject);
 
-		AddTooltipToButton(newBattleROyaleItem.gameObject, obj.name, true, true, "Items_" + obj.GetComponentInChildren<UniqueIdentificationComponent>().CurrentTimePeriode.ToString(), false);
+		AddTooltipToButton(newListItem.gameObject, obj.name, true, true, "Items_" + obj.GetComponentInChildren<UniqueIdentificationComponent>().CurrentTimePeriode.ToString(), false);
 
 		_topContent.GetComponent<RectTransform>().position = _initialPosition;
 		_topContent.transform.parent.parent.GetComponent<ScrollRect>().StopMovement();
@@ -847,30 +847,30 @@ public class LevelBuilderUIWindow : UIWindow
 			Sprite defaultSprite = description.Default;
 			Sprite selectedIndicator = description.Selected;
 
-			CategoryItem images = obj.transform.GetComponent<CategoryItem>();
+			CategoryItem categoryItem = obj.transform.GetComponent<CategoryItem>();
 			
 			CategoryInList.Add(obj.gameObject);
 			obj.gameObject.name = enumValue.ToString();
 			obj.transform.localScale = new Vector3(1, 1, 1);
 
-			if(images != null)
+			if(categoryItem != null)
 			{
-				images.Icon.sprite = _selectedCategroy == enumValue ? selectedIndicator : defaultSprite;
+				categoryItem.Icon.sprite = _selectedCategroy == enumValue ? selectedIndicator : defaultSprite;
 
-				images.CategoryButton.onClick.RemoveAllListeners();
-				images.CategoryButton.onClick.AddListener(() => { SelectCategory(enumValue, images.gameObject.GetComponent<RectTransform>()); });
-				images.SideImage.enabled = _selectedCategroy == enumValue ? true : false;
+				categoryItem.CategoryButton.onClick.RemoveAllListeners();
+				categoryItem.CategoryButton.onClick.AddListener(() => { SelectCategory(enumValue, categoryItem.gameObject.GetComponent<RectTransform>()); });
+				categoryItem.SideImage.enabled = _selectedCategroy == enumValue;
 
 				SpriteState state = new SpriteState();
 				state.pressedSprite = selectedIndicator;
 				state.highlightedSprite = selectedIndicator;
 				state.selectedSprite = selectedIndicator;
 
-				images.CategoryButton.spriteState = state;
+				categoryItem.CategoryButton.spriteState = state;
 
 				if(FirstTime && _selectedCategroy == enumValue)
 				{
-					SelectCategory(enumValue, images.gameObject.GetComponent<RectTransform>(), true);
+					SelectCategory(enumValue, categoryItem.gameObject.GetComponent<RectTransform>(), true);
 				}
 			}
 
@@ -1899,10 +1899,10 @@ public class LevelBuilderUIWindow : UIWindow
 
 		for(int i = 0; i < _CurrentSelectedObject.GetComponent<CharacterMovebehaviour>().MoveLocations.Count; i++)
 		{
-			DragableWaypoint inter = Instantiate(_waypoint).GetComponent<DragableWaypoint>();
-			inter.name = "Waypoint_" + i;
-			inter.Initialize(_CurrentSelectedObject.GetComponent<CharacterMovebehaviour>(), i);
-			_waypoints.Add(inter.gameObject);
+			DragableWaypoint waypoint = Instantiate(_waypoint).GetComponent<DragableWaypoint>();
+			waypoint.name = "Waypoint_" + i;
+			waypoint.Initialize(_CurrentSelectedObject.GetComponent<CharacterMovebehaviour>(), i);
+			_waypoints.Add(waypoint.gameObject);
 		}
 
 		UpdateDrawLinesForPath();

@@ -46,9 +46,9 @@ public class SaveUIWindow : UIWindow
             ActiveUIWindow.Close();
         }
 
-        GameObject _windowParent = GameObject.Find(SpawnLocation);
+        GameObject windowParent = GameObject.Find(SpawnLocation);
 
-        ActiveUIWindow = Instantiate(Resources.Load<SaveUIWindow>(SaveUIWindow.WindowLocation), _windowParent.transform);
+        ActiveUIWindow = Instantiate(Resources.Load<SaveUIWindow>(SaveUIWindow.WindowLocation), windowParent.transform);
 
         return ActiveUIWindow;
     }
