@@ -21,7 +21,7 @@ public class EditorTutorialWindow : UIWindow
         }
 
         GameObject canvasGameObject = GameObject.Find(SpawnLocation);
-        ActiveUIWindow = (EditorTutorialWindow)Instantiate(Resources.Load<EditorTutorialWindow>(WindowLocation), canvasGameObject.transform);
+        ActiveUIWindow = Instantiate(Resources.Load<EditorTutorialWindow>(WindowLocation), canvasGameObject.transform);
 
         return ActiveUIWindow;
     }

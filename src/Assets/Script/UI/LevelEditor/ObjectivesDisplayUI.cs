@@ -69,7 +69,7 @@ public class ObjectivesDisplayUI : MonoBehaviour
 
     public bool MaxObjectiveAmountReached()
     {
-        return _buttonList.Count >= 20;
+        return _buttonList.Count >= ObjectiveManager.MAX_OBJECTIVE_COUNT;
     }
 
     private void ClearOldObjectives()

@@ -204,9 +204,9 @@ public class LoadUIWindow : UIWindow
         RectTransform contentTransform = _loadFileScrollRect.content;
         Transform exampleObj = _loadFileScrollRect.content.Find("Example");
 
-        string[] _saveFileLocations = StaticFunctions.GetAllFilesAtLocation(_fileLocation);
+        string[] saveFileLocations = StaticFunctions.GetAllFilesAtLocation(_fileLocation);
 
-        foreach (string fileLocation in _saveFileLocations)
+        foreach (string fileLocation in saveFileLocations)
         {
             string fileName = fileLocation.Replace(_fileLocation, "");
             fileName = fileName.Substring(1);
@@ -280,11 +280,8 @@ public class LoadUIWindow : UIWindow
             return;
         }
 
-        string fileName = _selectedLoadFileName;
-        string fileLocation = _fileLocation;
-
         GameManager.Instance.ResetAutoSaveTimer();
-        GameManager.Instance.StartCoroutine(LevelEditorSaveLoad.LoadLevel(fileLocation, fileName));
+        GameManager.Instance.StartCoroutine(LevelEditorSaveLoad.LoadLevel(_fileLocation, _selectedLoadFileName));
         GameManager.Instance.IsInPlayMode = false;
         GameManager.IsInMenu = false;
         CameraMovement.Instance.SetCameraPosition(new Vector3(0, 0, Camera.main.gameObject.transform.position.z), true);
@@ -303,11 +300,8 @@ public class LoadUIWindow : UIWindow
             return;
         }
 
-        string fileName = _selectedLoadFileName;
-        string fileLocation = _fileLocation;
-
         GameManager.Instance.ResetAutoSaveTimer();
-        GameManager.Instance.StartCoroutine(LevelEditorSaveLoad.LoadLevelPlayMode(null, fileLocation, fileName));
+        GameManager.Instance.StartCoroutine(LevelEditorSaveLoad.LoadLevelPlayMode(null, _fileLocation, _selectedLoadFileName));
         GameManager.Instance.IsInPlayMode = false;
         GameManager.Instance.IsPlaying = true;
         GameManager.IsInMenu = false;
