@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EvroBex;
 using Spine;
 using Spine.Unity;
 using UnityEngine;

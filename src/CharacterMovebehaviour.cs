@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EvroBex;
 using UnityEngine;
 
 public class CharacterMovebehaviour : MonoBehaviour

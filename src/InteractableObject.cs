@@ -1,4 +1,3 @@
-using EvroBex;
 using UnityEngine;
 
 public class InteractableObject : MonoBehaviour

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using HiddenNamespace;
 using I2.Loc;
 using Rewired;
 using Steamworks;

@@ -1,4 +1,0 @@
-// Imported by GameManager; nothing of the game lives in it.
-namespace HiddenNamespace
-{
-}
