@@ -59,7 +59,7 @@ public class MainMenuUIWindow : UIWindow
         GameManager.IsInMenu = true;
         GameManager.CurrentMode = CurrentState.MainMenu;
 
-        bool gameManager = GameManager.Instance;
+        bool hasGameManager = GameManager.Instance;
 
         // Discord Button
         Transform discordButton = CenterPanelTransform.Find("DiscordButton");
@@ -90,7 +90,7 @@ public class MainMenuUIWindow : UIWindow
 
                 _startGameButton.onClick.AddListener(StartGame);
 
-                if (gameManager)
+                if (hasGameManager)
                     _startGameButton.onClick.AddListener(GameManager.Instance.PlayButtonClickSound);
             }
         }
@@ -110,7 +110,7 @@ public class MainMenuUIWindow : UIWindow
 
                 _editorButton.onClick.AddListener(StartEditor);
 
-                if (gameManager)
+                if (hasGameManager)
                     _editorButton.onClick.AddListener(GameManager.Instance.PlayButtonClickSound);
             }
         }
@@ -128,7 +128,7 @@ public class MainMenuUIWindow : UIWindow
                     onlineMapsButtonHilight.OnPointerExited += PointerExited;
                 }
 
-                if (gameManager)
+                if (hasGameManager)
                 {
                     _onlineMapsButton.onClick.AddListener(() => GameManager.Instance.StartCoroutine(OpenOnlineMapSelection()));
                     _onlineMapsButton.onClick.AddListener(GameManager.Instance.PlayButtonClickSound);
@@ -151,7 +151,7 @@ public class MainMenuUIWindow : UIWindow
 
                 _optionsButton.onClick.AddListener(OpenOptions);
 
-                if (gameManager)
+                if (hasGameManager)
                     _optionsButton.onClick.AddListener(GameManager.Instance.PlayButtonClickSound);
             }
         }
@@ -171,7 +171,7 @@ public class MainMenuUIWindow : UIWindow
 
                 _creditsButton.onClick.AddListener(OpenCredits);
 
-                if (gameManager)
+                if (hasGameManager)
                     _creditsButton.onClick.AddListener(GameManager.Instance.PlayButtonClickSound);
             }
         }
@@ -191,7 +191,7 @@ public class MainMenuUIWindow : UIWindow
 
                 _quitButton.onClick.AddListener(QuitGame);
 
-                if (gameManager)
+                if (hasGameManager)
                     _quitButton.onClick.AddListener(GameManager.Instance.PlayButtonClickSound);
             }
         }
@@ -236,7 +236,7 @@ public class MainMenuUIWindow : UIWindow
 
         StartCoroutine(delayedSelection());
 
-        if (gameManager)
+        if (hasGameManager)
         {
             GameManager.Instance.OnOnlineStateChanged += OnlineModeChanged;
         }
@@ -251,7 +251,7 @@ public class MainMenuUIWindow : UIWindow
             }
         }
 
-        if (gameManager)
+        if (hasGameManager)
         {
             GameManager.Instance.IsSavingRemote = false;
         }

@@ -69,18 +69,18 @@ public class AchievementManager : MonoBehaviour {
 
     public bool AgeCompleted(string ageName) {
         DebugLog("Checking " + ageName + "for completion");
-        int num = 0;
+        int ageMapCount = 0;
         LevelData data = Resources.Load<LevelData>("Data/LevelData");
 
         for(int i = 0; i < data.LevelCollection.Count; i++) {
             if(data.LevelCollection[i].AgeName == ageName) {
-                num++;
+                ageMapCount++;
             }
         }
 
         bool isCompleted = false;
         foreach(AchievementManager.CompletedMaps completedMaps in AchievementsInfo.CompletedMapNames) {
-            if(ageName == completedMaps.AgeName && completedMaps.MapNames.Count == num) {
+            if(ageName == completedMaps.AgeName && completedMaps.MapNames.Count == ageMapCount) {
                 isCompleted = true;
             }
         }
@@ -224,8 +224,7 @@ public class AchievementManager : MonoBehaviour {
             if(AchievementsInfo.CompletedMapNames.Any(completedMap => completedMap.AgeName == levelTypeData.AgeName && completedMap.MapNames.Contains(levelTypeData.DisplayName))) {
                 completedMapCount++;
             } else {
-                List<string> completedObjectives = new List<string>();
-                completedObjectives = ObjectivesSaveLoad.CollectCompletedObjectives(levelTypeData.DisplayName);
+                List<string> completedObjectives = ObjectivesSaveLoad.CollectCompletedObjectives(levelTypeData.DisplayName);
 
                 if(completedObjectives.Count >= levelTypeData.ObjectivesInMap) {
                     AchievementManager.AchievementsInfo.CompleteMap(levelTypeData);

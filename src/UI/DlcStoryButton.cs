@@ -70,7 +70,7 @@ public class DlcStoryButton : MonoBehaviour
                     DescriptionTooltipBox.SetLocalizeTerm(DlcLockDescription.mTerm);
                 }
             };
-            ButtonHighlight.OnPointerExited += (GameObject enteredObject) =>
+            ButtonHighlight.OnPointerExited += (GameObject exitedObject) =>
             {
                 DescriptionTooltipBox.SetTooltipboxEnabled(false);
             };

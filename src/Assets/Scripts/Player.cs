@@ -47,16 +47,16 @@ public class Player : MonoBehaviour
         if (!GameManager.Instance.IsInPlayMode && !GameManager.Instance.IsPlaying) {
             return;
         }
-        float time = Mathf.Lerp(0.01f, 0.2f, CameraMovement.Instance.GetCameraZoom() / CameraMovement.Instance.GetCameraMaxZoom());
-        RaycastHit2D[] lineCastAll;
+        float castRadius = Mathf.Lerp(0.01f, 0.2f, CameraMovement.Instance.GetCameraZoom() / CameraMovement.Instance.GetCameraMaxZoom());
+        RaycastHit2D[] allHits;
         if (PlayerInput.UsingController) {
-            lineCastAll = Physics2D.CircleCastAll(Camera.main.ScreenToWorldPoint(PlayerManager.Instance.ControllerPos), time, Vector2.zero);
+            allHits = Physics2D.CircleCastAll(Camera.main.ScreenToWorldPoint(PlayerManager.Instance.ControllerPos), castRadius, Vector2.zero);
         } else {
-            lineCastAll = Physics2D.CircleCastAll(Camera.main.ScreenToWorldPoint(PlayerInput.GetInputPosition()), time, Vector2.zero);
+            allHits = Physics2D.CircleCastAll(Camera.main.ScreenToWorldPoint(PlayerInput.GetInputPosition()), castRadius, Vector2.zero);
         }
 
         InteractableObject hiddenObject = null;
-        foreach (var hit in lineCastAll) {
+        foreach (var hit in allHits) {
             if (hit.collider != null) {
                 InteractableObject item = hit.collider.transform.parent.GetComponent<InteractableObject>();
                 if (item) {

@@ -37,7 +37,7 @@ public class ObjectiveUI : MonoBehaviour
 
     public static void CreateUI()
     {
-        if ((bool)ActiveUIWindow)
+        if (ActiveUIWindow)
         {
             Destroy(ActiveUIWindow.gameObject);
         }
@@ -52,7 +52,7 @@ public class ObjectiveUI : MonoBehaviour
     {
         MapNameDisplay.ActiveUIWindow.Close();
 
-        if ((bool)ActiveUIWindow)
+        if (ActiveUIWindow)
         {
             Destroy(ActiveUIWindow.gameObject);
         }
@@ -60,10 +60,10 @@ public class ObjectiveUI : MonoBehaviour
 
     private void Start()
     {
-        bool _isGameManager = GameManager.Instance;
+        bool hasGameManager = GameManager.Instance;
 
         // gets and sets button functions
-        if (_isGameManager)
+        if (hasGameManager)
         {
             // set up the next level button only when not loaded from a custom map
             if (GameManager.Instance.IsInPlayMode && DBManager.CurrentMapInfo == null)
@@ -110,7 +110,7 @@ public class ObjectiveUI : MonoBehaviour
         if (_menuButton)
         {
             _menuButton.onClick.AddListener(OpenMenu);
-            if (_isGameManager)
+            if (hasGameManager)
             // start sound if in game manager
             {
                 _menuButton.onClick.AddListener(GameManager.Instance.PlayButtonClickSound);
@@ -137,7 +137,7 @@ public class ObjectiveUI : MonoBehaviour
         ObjectiveManager.Instance?.CanContinueToNextLevel();
 
         // Updates objective ui ("collected/remaining") if is not loaded from a custom map
-        if (_isGameManager && GameManager.Instance.IsInPlayMode && DBManager.CurrentMapInfo == null && !GameManager.Instance.IsSavingRemote)
+        if (hasGameManager && GameManager.Instance.IsInPlayMode && DBManager.CurrentMapInfo == null && !GameManager.Instance.IsSavingRemote)
         {
             UpdateNextLevelInfo();
         }
@@ -289,16 +289,16 @@ public class ObjectiveUI : MonoBehaviour
         instantiatedObject.SetActive(true);
 
         // check for thumb
-        Transform getThumb = instantiatedObject.transform.Find("Image");
-        if (!getThumb)
+        Transform thumb = instantiatedObject.transform.Find("Image");
+        if (!thumb)
         {
             return;
         }
 
-        Image button = getThumb.GetComponent<Image>();
+        Image thumbImage = thumb.GetComponent<Image>();
 
         // check for image
-        if (!button)
+        if (!thumbImage)
         {
             return;
         }
@@ -308,9 +308,9 @@ public class ObjectiveUI : MonoBehaviour
             return;
         }
 
-        button.sprite = uniqueIdentificationComponent.UIImage;
+        thumbImage.sprite = uniqueIdentificationComponent.UIImage;
         float scale = item.ObjectiveToFind.transform.localScale.x * (uniqueIdentificationComponent.BuildingPlacedIn != null ? uniqueIdentificationComponent.BuildingPlacedIn.transform.localScale.x : 1);
-        button.transform.localScale = new Vector3(scale, 1, 1);
+        thumbImage.transform.localScale = new Vector3(scale, 1, 1);
         instantiatedObject.name = item.ObjectiveToFind.name;
 
         if (item.IsCompleted)

@@ -40,11 +40,11 @@ public class SteamAchievementManager {
     {
         if (!Initialized) return;
 
-        bool b;
+        bool achieved;
 
-        SteamUserStats.GetAchievement(name.ToString(), out b);
+        SteamUserStats.GetAchievement(name.ToString(), out achieved);
 
-        if (!b)
+        if (!achieved)
         {
             SteamUserStats.SetAchievement(name.ToString());
             SteamUserStats.StoreStats();

@@ -157,16 +157,16 @@ public class OptionsSaveLoad : MonoBehaviour
         }
         body = File.ReadAllText(location);
 
-        string newString = "";
+        string json = "";
         try
         {
 
             using (var stream = new MemoryStream(System.Convert.FromBase64String(body)))
             {
                 BinaryFormatter formatter = new BinaryFormatter();
-                newString = (string)formatter.Deserialize(stream);
+                json = (string)formatter.Deserialize(stream);
             }
-            Options = JsonUtility.FromJson<OptionsToSave>(newString);
+            Options = JsonUtility.FromJson<OptionsToSave>(json);
         }
         catch
         {

@@ -20,19 +20,19 @@ public class CameraTrackBounds : MonoBehaviour
     {
         if (_canvas)
         {
-            Bounds _bounds = _canvas.GetCorrectMesh().bounds;
+            Bounds bounds = _canvas.GetCorrectMesh().bounds;
             float screenRatio = (float)Screen.width / Screen.height;
-            float targetRatio = _bounds.size.x / _bounds.size.y;
+            float targetRatio = bounds.size.x / bounds.size.y;
             if (screenRatio >= targetRatio)
             {
-                CurrentCamera.orthographicSize = _bounds.size.y / 2;
+                CurrentCamera.orthographicSize = bounds.size.y / 2;
             }
             else
             {
                 float differenceInSize = targetRatio / screenRatio;
-                CurrentCamera.orthographicSize = _bounds.size.y / 2 * differenceInSize;
+                CurrentCamera.orthographicSize = bounds.size.y / 2 * differenceInSize;
             }
-            transform.position = new Vector3(_bounds.center.x, _bounds.center.y, -1);
+            transform.position = new Vector3(bounds.center.x, bounds.center.y, -1);
         }
     }
 
@@ -40,7 +40,7 @@ public class CameraTrackBounds : MonoBehaviour
     {
         if(GameManager.Instance && GameManager.Instance.CanvasPanel)
         {
-            _canvas = GameManager.Instance.CanvasPanel.GetComponent<DrawingCanvas>();
+            _canvas = GameManager.Instance.CanvasPanel;
         }
     }
 }

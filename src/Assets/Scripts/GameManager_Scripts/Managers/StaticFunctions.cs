@@ -14,15 +14,15 @@ public static class StaticFunctions {
     /// <returns></returns>
     public static Transform FindDeepChild(this Transform aParent, string aName)
     {
-        var result = new Queue<Transform>();
-        result.Enqueue(aParent);
-        while (result.Count > 0)
+        var queue = new Queue<Transform>();
+        queue.Enqueue(aParent);
+        while (queue.Count > 0)
         {
-            var c = result.Dequeue();
+            var c = queue.Dequeue();
             if (c.name == aName)
                 return c;
             foreach (Transform t in c)
-                result.Enqueue(t);
+                queue.Enqueue(t);
         }
         return null;
     }
