@@ -37,17 +37,17 @@ public class CursorComponent : MonoBehaviour
 
     void Start()
     {
-        PlayerInput Player = GameManager.Instance.PlayerInputComponent;
-        Player.ControllerChanged = (PlayerInput.OnControllerChanged)System.Delegate.Combine(Player.ControllerChanged, new PlayerInput.OnControllerChanged(ControllerUpdate));
-        Vector2 drageDistanceScreenPercentage = EdgeDistancePercentage;
+        PlayerInput playerInput = GameManager.Instance.PlayerInputComponent;
+        playerInput.ControllerChanged += ControllerUpdate;
+        Vector2 edgeDistanceScreenPercentage = EdgeDistancePercentage;
         Vector2 edgeDragScreenPercentage = EdgeDragDistancePercentage;
         if (GameManager.Instance.IsInPlayMode || GameManager.Instance.IsPlaying)
         {
-            drageDistanceScreenPercentage.x = drageDistanceScreenPercentage.x / 4;
+            edgeDistanceScreenPercentage.x = edgeDistanceScreenPercentage.x / 4;
             edgeDragScreenPercentage.x = edgeDragScreenPercentage.x / 4;
         }
-        _minXminY = new Vector2(Screen.width * drageDistanceScreenPercentage.x, Screen.height * drageDistanceScreenPercentage.y);
-        _maxXmaxY = new Vector2(Screen.width - (Screen.width * drageDistanceScreenPercentage.x), Screen.height - (Screen.height * drageDistanceScreenPercentage.y));
+        _minXminY = new Vector2(Screen.width * edgeDistanceScreenPercentage.x, Screen.height * edgeDistanceScreenPercentage.y);
+        _maxXmaxY = new Vector2(Screen.width - (Screen.width * edgeDistanceScreenPercentage.x), Screen.height - (Screen.height * edgeDistanceScreenPercentage.y));
 
         _dragMinXMinY = new Vector2(Screen.width * edgeDragScreenPercentage.x, Screen.height * edgeDragScreenPercentage.y);
         _dragMaxXMaxY = new Vector2(Screen.width - (Screen.width * edgeDragScreenPercentage.x), Screen.height - (Screen.height * edgeDragScreenPercentage.y));
@@ -57,15 +57,15 @@ public class CursorComponent : MonoBehaviour
 
     void FirstDrag()
     {
-        Vector2 drageDistanceScreenPercentage = EdgeDistancePercentage;
+        Vector2 edgeDistanceScreenPercentage = EdgeDistancePercentage;
         Vector2 edgeDragScreenPercentage = EdgeDragDistancePercentage;
         if (GameManager.Instance.IsInPlayMode || GameManager.Instance.IsPlaying)
         {
-            drageDistanceScreenPercentage.x = drageDistanceScreenPercentage.x / 4;
+            edgeDistanceScreenPercentage.x = edgeDistanceScreenPercentage.x / 4;
             edgeDragScreenPercentage.x = edgeDragScreenPercentage.x / 4;
         }
-        _minXminY = new Vector2(Screen.width * drageDistanceScreenPercentage.x, Screen.height * drageDistanceScreenPercentage.y);
-        _maxXmaxY = new Vector2(Screen.width - (Screen.width * drageDistanceScreenPercentage.x), Screen.height - (Screen.height * drageDistanceScreenPercentage.y));
+        _minXminY = new Vector2(Screen.width * edgeDistanceScreenPercentage.x, Screen.height * edgeDistanceScreenPercentage.y);
+        _maxXmaxY = new Vector2(Screen.width - (Screen.width * edgeDistanceScreenPercentage.x), Screen.height - (Screen.height * edgeDistanceScreenPercentage.y));
 
         _dragMinXMinY = new Vector2(Screen.width * edgeDragScreenPercentage.x, Screen.height * edgeDragScreenPercentage.y);
         _dragMaxXMaxY = new Vector2(Screen.width - (Screen.width * edgeDragScreenPercentage.x), Screen.height - (Screen.height * edgeDragScreenPercentage.y));
@@ -91,9 +91,9 @@ public class CursorComponent : MonoBehaviour
         {
             _mouseDragging = false;
 
-            foreach (SelectedObject Object in LevelEditorPlayer.CurrentSelectedObjects)
+            foreach (SelectedObject selectedObject in LevelEditorPlayer.CurrentSelectedObjects)
             {
-                if (Object.ClickAndDragComponent && Object.ClickAndDragComponent.IsMoving())
+                if (selectedObject.ClickAndDragComponent && selectedObject.ClickAndDragComponent.IsMoving())
                 {
                     _mouseDragging = true;
                 }

@@ -155,7 +155,7 @@ public class MapSelectionUIWindow : UIWindow
                 flagPosition.y = Mathf.Lerp(-100, 100, scale);
 
                 infoCollection.Flag.transform.Find("Flag_Flag").GetComponent<RectTransform>().anchoredPosition = flagPosition;
-                infoCollection.Button.transform.Find("Level_Mark/Mark_Star").gameObject.SetActive(scale >= 1 ? true : false);
+                infoCollection.Button.transform.Find("Level_Mark/Mark_Star").gameObject.SetActive(scale >= 1);
                 infoCollection.Button.transform.Find("Level_Mark/Mark_Round").GetComponent<Image>().color = FullColor;
 
                 infoCollection.MapName.gameObject.SetActive(true);

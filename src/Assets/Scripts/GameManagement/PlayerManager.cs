@@ -112,8 +112,7 @@ public class PlayerManager : MonoBehaviour
 
         if (GameManager.Instance.HasPlayerInput && !PlayerInput.UsingController)
         {
-            Vector3 pos = Vector3.zero;
-            pos = PlayerInput.GetInputPosition();
+            Vector3 pos = PlayerInput.GetInputPosition();
             pos.z = 1;
             Cursor.transform.position = pos;
         }
@@ -121,8 +120,7 @@ public class PlayerManager : MonoBehaviour
         // If we are using a controller and we are not in a menu we want to move the position
         if (PlayerInput.UsingController && GameManager.Instance.HasPlayerInput)
         {
-            Vector3 pos = Vector3.one;
-            pos = ControllerPos;
+            Vector3 pos = ControllerPos;
             pos.z = 1;
             Cursor.transform.position = pos;
         }

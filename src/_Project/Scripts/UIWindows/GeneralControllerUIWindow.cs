@@ -22,7 +22,7 @@ public class GeneralControllerUIWindow : UIWindow
         }
 
         GameObject canvasGameObject = GameObject.Find(SpawnLocation);
-        ActiveUIWindow = (GeneralControllerUIWindow)Instantiate(Resources.Load<GeneralControllerUIWindow>(WindowLocation),
+        ActiveUIWindow = Instantiate(Resources.Load<GeneralControllerUIWindow>(WindowLocation),
             canvasGameObject.transform);
 
         return ActiveUIWindow;

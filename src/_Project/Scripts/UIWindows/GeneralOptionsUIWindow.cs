@@ -37,7 +37,7 @@ public class GeneralOptionsUIWindow : UIWindow
         }
 
         GameObject canvasGameObject = GameObject.Find(SpawnLocation);
-        ActiveUIWindow = (GeneralOptionsUIWindow)Instantiate(Resources.Load<GeneralOptionsUIWindow>(WindowLocation),
+        ActiveUIWindow = Instantiate(Resources.Load<GeneralOptionsUIWindow>(WindowLocation),
             canvasGameObject.transform);
     }
 

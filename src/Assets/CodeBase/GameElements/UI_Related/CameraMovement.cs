@@ -373,8 +373,7 @@ public class CameraMovement : MonoBehaviour
         }
 
         var screenRatio = (float)Screen.width / (float)Screen.height;
-        var orthographicSize1 = orthographicSize;
-        var orthographicWidth = screenRatio * orthographicSize1;
+        var orthographicWidth = screenRatio * orthographicSize;
         var xPos = GameManager.Instance.CanvasPanel.GetCorrectMesh().bounds.size.x / 2 - orthographicWidth - _extraBounds;
 
         if ((myCurrentPos.x > xPos && touch.x < 0) || // Camera can't move right anymore

@@ -207,21 +207,21 @@ public class IngamePauseUIWindow : UIWindow
 
     public void ReportMap()
     {
-        GameManager.CreateConfirmationWindow(new UnityEngine.Events.UnityAction(delegate
+        GameManager.CreateConfirmationWindow(delegate
         {
             GameManager.Instance.StartCoroutine(DBManager.ReportMapForViolation());
             OnlineMapDataSaveLoad.MapsReported.Add(DBManager.CurrentMapInfo.MapId);
-            GameManager.CreateConfirmationWindow(new UnityEngine.Events.UnityAction(delegate
+            GameManager.CreateConfirmationWindow(delegate
             {
                 GameManager.Instance.ToggleMainMenu(true);
                 Close();
-            }), new UnityEngine.Events.UnityAction(delegate
+            }, delegate
             {
                 Continue();
-            }), "RETURN_TO_MAIN_MENU", "CONFIRMATION_TEXT", false, "YES", "NO", true);
-        }), new UnityEngine.Events.UnityAction(delegate
+            }, "RETURN_TO_MAIN_MENU", "CONFIRMATION_TEXT", false, "YES", "NO", true);
+        }, delegate
         {
-        }), "REPORT_MAP", "REPORT_MAP_TEXT", false, "YES", "NO", true);
+        }, "REPORT_MAP", "REPORT_MAP_TEXT", false, "YES", "NO", true);
     }
 
     public void ChooseNewMap()
@@ -236,7 +236,7 @@ public class IngamePauseUIWindow : UIWindow
 
     public void CreateNewMap()
     {
-        GameManager.CreateConfirmationWindow(new UnityEngine.Events.UnityAction(delegate
+        GameManager.CreateConfirmationWindow(delegate
         {
             GameManager.Instance.CanSaveRemote = true;
             GameManager.Instance.CurrentLevelName = "";
@@ -251,9 +251,9 @@ public class IngamePauseUIWindow : UIWindow
             HiddenAnalytics.Instance.StartEditor();
 
             Close();
-        }), new UnityEngine.Events.UnityAction(delegate
+        }, delegate
         {
-        }), "UNSAVED_CHANGES_LOST_TEXT", "UNSAVED_CHANGES_LOST_TITLE", false, "YES", "NO", true);
+        }, "UNSAVED_CHANGES_LOST_TEXT", "UNSAVED_CHANGES_LOST_TITLE", false, "YES", "NO", true);
     }
 
     public void SaveGame()
@@ -278,14 +278,14 @@ public class IngamePauseUIWindow : UIWindow
     {
         if(!GameManager.Instance.IsInPlayMode)
         {
-            GameManager.CreateConfirmationWindow(new UnityEngine.Events.UnityAction(delegate
+            GameManager.CreateConfirmationWindow(delegate
             {
                 GameManager.Instance.ToggleMainMenu(true);
                 HiddenAnalytics.Instance.EndEditor();
                 Close();
-            }), new UnityEngine.Events.UnityAction(delegate
+            }, delegate
             {
-            }), "MAIN_MENU_UNSAVED_CHANGES_LOST_TEXT", "RETURN_TO_MENU", false, "YES", "NO", true);
+            }, "MAIN_MENU_UNSAVED_CHANGES_LOST_TEXT", "RETURN_TO_MENU", false, "YES", "NO", true);
         }
         
         else

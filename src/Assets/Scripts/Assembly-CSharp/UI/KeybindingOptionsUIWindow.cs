@@ -60,9 +60,9 @@ public class KeybindingOptionsUIWindow : UIWindow
         if (PlayerInput.UsingController)
         {
             this.Close();
-            GameManager.CreateErrorWindow(new UnityEngine.Events.UnityAction(delegate ()
+            GameManager.CreateErrorWindow(delegate ()
             {
-            }), "CANNOT_USE_CONTROLLER_IN_OPTIONS_TEXT", "ERROR_TITLE_TEXT", false, true);
+            }, "CANNOT_USE_CONTROLLER_IN_OPTIONS_TEXT", "ERROR_TITLE_TEXT", false, true);
         }
     }
 }
