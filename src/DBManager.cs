@@ -82,8 +82,8 @@ public static class DBManager
 			OnlineMapDataSaveLoad.PlayedMaps.Clear();
 				//Existing maps is formatted 1-2-3-4-5-6 where 1, 2, 3 etc are ids. When parsing we do string.split('-')
 				string completed_maps = parsed_result[2];
-				string[] converted_ids = completed_maps.Split('-');
-				foreach (string converted_id in converted_ids)
+				string[] completed_ids = completed_maps.Split('-');
+				foreach (string converted_id in completed_ids)
 				{
 					//We create int variable.
 					
@@ -97,8 +97,8 @@ public static class DBManager
 					}
 				}
 				string played_maps = parsed_result[3];
-				string[] converted_ids2 = played_maps.Split('-');
-				foreach (string converted_id in converted_ids2)
+				string[] played_ids = played_maps.Split('-');
+				foreach (string converted_id in played_ids)
 				{
 					//We create int variable.
 					
@@ -761,11 +761,11 @@ public static class DBManager
 		//Make the animations play at different times.
 		foreach (UniqueIdentificationComponent component in UniqueIdentificationComponent.AllUniqueObjects)
 		{
-			AnimationHandler component1 = component.GetComponent<AnimationHandler>();
-			if (component1)
+			AnimationHandler animationHandler = component.GetComponent<AnimationHandler>();
+			if (animationHandler)
 			{
 				//Set to random time on anim
-				component1.SetRandomAnimStartTime();
+				animationHandler.SetRandomAnimStartTime();
 			}
 		}
 
@@ -837,12 +837,12 @@ public static class DBManager
 		{
 			encrypt += "{" + data + "}";
 		}
-		encrypt += "{2}";
+		encrypt += "{" + CURRENT_DATABASE_VERSION + "}";
 
 		byte[] key;
-		using (SHA256 shA256 = SHA256.Create())
+		using (SHA256 sha256 = SHA256.Create())
 		{
-			key = shA256.ComputeHash(Encoding.ASCII.GetBytes("ENCRYPTION_KEY_PLACEHOLDER"));
+			key = sha256.ComputeHash(Encoding.ASCII.GetBytes("ENCRYPTION_KEY_PLACEHOLDER"));
 		}
 		byte[] IV = ServerConnectionData.IVBytes;
 		string cipher = StringCrypto.EncryptString(encrypt, key, IV);

@@ -9,7 +9,7 @@ public class IOSUsernameSignupUIWindow : UIWindow
     public static IOSUsernameSignupUIWindow ActiveUIWindow { get; private set; }
 
     private Button _okButton;
-    private InputField _mapNameInputField;
+    private InputField _usernameInputField;
 
     public static IOSUsernameSignupUIWindow OpenWindow()
     {
@@ -19,7 +19,7 @@ public class IOSUsernameSignupUIWindow : UIWindow
         }
 
         GameObject canvasGameObject = GameObject.Find(SpawnLocation);
-        ActiveUIWindow = (IOSUsernameSignupUIWindow)Instantiate(Resources.Load<IOSUsernameSignupUIWindow>(WindowLocation), canvasGameObject.transform);
+        ActiveUIWindow = Instantiate(Resources.Load<IOSUsernameSignupUIWindow>(WindowLocation), canvasGameObject.transform);
 
         return ActiveUIWindow;
     }
@@ -34,7 +34,7 @@ public class IOSUsernameSignupUIWindow : UIWindow
         }
 
         GameManager.IsInMenu = true;
-        _mapNameInputField = transform.Find("Username").GetComponent<InputField>();
+        _usernameInputField = transform.Find("Username").GetComponent<InputField>();
         _okButton = transform.Find("OkButton").GetComponent<Button>();
         _okButton.onClick.AddListener(GameManager.Instance.PlayButtonClickSound);
         _okButton.onClick.AddListener(() =>
@@ -65,25 +65,25 @@ public class IOSUsernameSignupUIWindow : UIWindow
 
     public void CompleteSignin()
     {
-        if (_mapNameInputField.text == "")
+        if (_usernameInputField.text == "")
         {
             GameManager.CreateErrorWindow(() => { }, "INVALID_USERNAME_TEXT", "INVALID_USERNAME");
             return;
         }
-        if (_mapNameInputField.text[0] == ' ' ||
-            _mapNameInputField.text[_mapNameInputField.text.Length - 1] == ' ')
+        if (_usernameInputField.text[0] == ' ' ||
+            _usernameInputField.text[_usernameInputField.text.Length - 1] == ' ')
         {
             GameManager.CreateErrorWindow(() => { }, "INVALID_USERNAME_TEXT", "INVALID_USERNAME");
             return;
         }
-        if (BadWordManager.Contains(_mapNameInputField.text))
+        if (BadWordManager.Contains(_usernameInputField.text))
         {
             GameManager.CreateErrorWindow(() => { }, "INVALID_USERNAME_TEXT", "INVALID_USERNAME");
             return;
         }
-        if (StaticFunctions.ContainsIllegalCharacters(_mapNameInputField.text) ||
-            _mapNameInputField.text.Length < 5 ||
-            _mapNameInputField.text.Length > 25)
+        if (StaticFunctions.ContainsIllegalCharacters(_usernameInputField.text) ||
+            _usernameInputField.text.Length < 5 ||
+            _usernameInputField.text.Length > 25)
         {
             GameManager.CreateErrorWindow(() => { }, "INVALID_USERNAME_TEXT", "INVALID_USERNAME");
             return;

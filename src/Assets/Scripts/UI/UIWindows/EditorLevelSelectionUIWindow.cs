@@ -758,8 +758,8 @@ public class EditorLevelSelectionUIWindow : UIWindow
         _mapButtons[i].LinkedButton.transform.Find("DownloadMapButton/FillAmount").GetComponent<Image>().fillAmount = amount;
 
         bool found = false;
-        var StartDownloadTime = Time.time + TIME_TO_CONSIDER_DOWNLOAD_FAILED;
-        while (!found && StartDownloadTime > Time.time)
+        var downloadDeadline = Time.time + TIME_TO_CONSIDER_DOWNLOAD_FAILED;
+        while (!found && downloadDeadline > Time.time)
         {
             yield return null;
             foreach (OnlineMapDataSaveLoad.DownloadedMapInfo mi in OnlineMapDataSaveLoad.DownloadedMaps)
@@ -996,7 +996,7 @@ public class EditorLevelSelectionUIWindow : UIWindow
         transform.Find("SelectionGroup/Scroll View/NoneWereFoundText").gameObject.SetActive(_mapButtons.Count == 0);
         transform.Find("SelectionGroup/Loading").gameObject.SetActive(false);
         transform.Find("SelectionGroup/Scroll View").gameObject.SetActive(true);
-        int amountof = 0;
+        int shownButtonCount = 0;
         for (int index = 0; index < AMOUNT_OF_BUTTONS_PER_PAGE; index++)
         {
             GameObject btnObject = _listOfButtonObjects[index];
@@ -1006,7 +1006,7 @@ public class EditorLevelSelectionUIWindow : UIWindow
                 continue;
             }
 
-            amountof++;
+            shownButtonCount++;
             _mapButtons[index].LinkedButton = btnObject;
             if (btnObject)
             {
@@ -1123,7 +1123,7 @@ public class EditorLevelSelectionUIWindow : UIWindow
             }
         }
 
-        Parent.GetComponent<RectTransform>().sizeDelta = new Vector2(Parent.GetComponent<RectTransform>().sizeDelta.x, ButtonSize * amountof + TopBottomMarginCombined);
+        Parent.GetComponent<RectTransform>().sizeDelta = new Vector2(Parent.GetComponent<RectTransform>().sizeDelta.x, ButtonSize * shownButtonCount + TopBottomMarginCombined);
 
         ReLinkButtons();
     }
@@ -1145,7 +1145,7 @@ public class EditorLevelSelectionUIWindow : UIWindow
 
     static int SortByClearedPercentage(MapInfo p1, MapInfo p2)
     {
-        return (p2.AmountCleared / (float)Mathf.Max(1f, p2.AmountCleared + p2.AmountPlayed)).CompareTo(p1.AmountCleared / Mathf.Max(1f, p1.AmountCleared + p1.AmountPlayed));
+        return (p2.AmountCleared / Mathf.Max(1f, p2.AmountCleared + p2.AmountPlayed)).CompareTo(p1.AmountCleared / Mathf.Max(1f, p1.AmountCleared + p1.AmountPlayed));
     }
 
     static int SortByMostRecent(MapInfo p1, MapInfo p2)

@@ -26,9 +26,9 @@ public class SignInMenu : UIWindow
             ActiveUIWindow.Close();
         }
 
-        GameObject _windowParent = GameObject.Find(SpawnLocation);
+        GameObject windowParent = GameObject.Find(SpawnLocation);
 
-        ActiveUIWindow = Instantiate(Resources.Load<SignInMenu>(SignInMenu.WindowLocation), _windowParent.transform);
+        ActiveUIWindow = Instantiate(Resources.Load<SignInMenu>(SignInMenu.WindowLocation), windowParent.transform);
 
         if(LoadingScreenUIWindow.ActiveUIWindow)
         {
