@@ -102,9 +102,7 @@ public class OnlineMapDataSaveLoad : MonoBehaviour
             return "";
         }
 
-        string levelData = File.ReadAllText(location);
-
-        return levelData;
+        return File.ReadAllText(location);
     }
 
     public static void RemoveDownloadedMap(MapInfo info)
