@@ -945,7 +945,7 @@ public class LevelEditorSaveLoad : MonoBehaviour
         } while (!Translated && counter < 200);
     }
 
-    public static void DeleteSaveFile(string folderLocation, string levelName, bool openLOadUiWindow = false)
+    public static void DeleteSaveFile(string folderLocation, string levelName, bool openLoadUiWindow = false)
     {
         string filename = folderLocation + "/" + levelName + _oldFileExtension;
         if (File.Exists(filename))
