@@ -246,7 +246,7 @@ public class PlayerInput : MonoBehaviour
         set;
     }
 
-    private bool _oldCOntrollerValue = false;
+    private bool _oldControllerValue = false;
 
     public delegate void OnControllerChanged();
 
@@ -291,7 +291,7 @@ public class PlayerInput : MonoBehaviour
 
         CheckIfUsingController();
 
-        _oldCOntrollerValue = UsingController;
+        _oldControllerValue = UsingController;
     }
 
     // Update is called once per frame
@@ -700,11 +700,11 @@ public class PlayerInput : MonoBehaviour
                 {
                     UsingController = GameManager.Instance.RewiredPlayer.controllers.GetLastActiveController().type == ControllerType.Joystick;                    
                     
-                    if(_oldCOntrollerValue != UsingController)
+                    if(_oldControllerValue != UsingController)
                     {
                         if(ControllerChanged != null)
                         {
-                            _oldCOntrollerValue = UsingController;
+                            _oldControllerValue = UsingController;
                             Debug.Log("Controller changed invoke!");
                             ControllerChanged();
                         }
